@@ -140,8 +140,8 @@ using UnityEngine;
             config.hintText = "^CFFE702FF" + TextPresets.Get(TextPresets.BONUS) + " " + ChallengeData.REWARD_DAILY_CHALLENGE_CRYSTALS
                 + "^CFFFFFFFF" + TextPresets.CRYSTALS + " ^CFFE702FF" + ChallengeData.REWARD_DAILY_CHALLENGE_SPIN + "^CFFFFFFFF" + TextPresets.SPIN;
 
-            SDK.Analytics.Instance.LogEventBalanceChange(Currency.CurrencyManager.REASON_OF_CHANGE.challenge_complete_crystals, ChallengeData.REWARD_DAILY_CHALLENGE_CRYSTALS,
-                                                         Currency.CurrencyManager.GetCurrency(Currency.CurrencyType.CRYSTALS).BalanceItem);
+            SDK.Analytics.Instance.LogEventBalanceChange(RC.Currency.CurrencyManager.REASON_OF_CHANGE.challenge_complete_crystals, ChallengeData.REWARD_DAILY_CHALLENGE_CRYSTALS,
+                                                         RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.CRYSTALS).BalanceItem);
             CoreData.CurrentLevel.addCrystals(ChallengeData.REWARD_DAILY_CHALLENGE_CRYSTALS);
             CoreData.SpinsAvailable += ChallengeData.REWARD_DAILY_CHALLENGE_SPIN;
 

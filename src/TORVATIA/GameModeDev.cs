@@ -2,8 +2,7 @@ namespace TORVATIA
 {
     using System.Collections;
     using System.Collections.Generic;
-    using CoreDataShop;
-    using DataItem;
+    using static CoreDataShop;
     using RoverPart;
     using UI;
     using UnityEngine;

@@ -84,7 +84,7 @@ namespace TORVATIA
             return CoreData.CurrentLevel.levelID.ToString();
         }
 
-        public override int SetActivePointerOfPage(Dictionary<Level.Level.LevelName, int> nameLevelPerPosition,
+        public override int SetActivePointerOfPage(Dictionary<Level.LevelName, int> nameLevelPerPosition,
     int pagesAreaObjectsPointer)
         {
             if (CoreData.ActiveSpecialEvents.Count != 0)

@@ -1,6 +1,6 @@
 namespace TORVATIA
 {
-    using CoreDataShop;
+    using static CoreDataShop;
 
 using System;
 
@@ -28,6 +28,7 @@ using UnityEngine;
         public              GameObject BuildAreaUIView;
         public              UIProgressBar RoverMassIndicator;
         public              ChallengeMissionStruct ChallengeMission;
+        public              EndLevelStruct EndLevel;
         public              MessageBooble NewRecordMessageBooble;
         public              MessageBooble ContructorMessageBooble;
         private             GameObject[][] objectsToHide;
@@ -90,6 +91,24 @@ using UnityEngine;
             public BoxCollider    LockConstructZoneCollider;
             public LivesBar       LivesBarOfUICarControls;
             public LivesBar       LivesBarOfUIElement;
+        }
+
+        /// <summary>
+        /// The finish and fail screens' time rows, which the tournament mode fills.
+        /// </summary>
+        [Serializable]
+        public struct EndLevelStruct
+        {
+            public tk2dSprite     FinishNewTimeRecord;
+            public ShadowTextMesh FinishBigTimeFrame;
+            public ShadowTextMesh FinishSmallTimeFrame;
+            public Transform      FinishRecordTimeTr;
+            public tk2dTextMesh   FinishCompleteHint;
+            public tk2dSprite     FailNewTimeRecord;
+            public ShadowTextMesh FailBigTimeFrame;
+            public ShadowTextMesh FailSmallTimeFrame;
+            public Transform      FailRecordTimeTr;
+            public tk2dTextMesh   FailCompleteHint;
         }
         #endregion
     }

@@ -9,7 +9,7 @@ namespace TORVATIA.SDK
 	/// addressed to this object's name, which InitAppLovin registers, and they arrive in
 	/// onAppLovinEventReceived.
 	/// </summary>
-	public class AppLovinManager : BaseSDKManager
+	public class AppLovinManager : AdNetwork.AdNetwork
 	{
 		#region Properties
 		private static AppLovinManager	instanceCache; 
@@ -110,6 +110,30 @@ namespace TORVATIA.SDK
 
 		#endregion
 
+		#region AdNetwork
+
+		public override bool IsInterstitialAvalible(AdNetwork.MobMediationManager.ADZones adZone)
+		{
+			return HasPreloadedInterstitial();
+		}
+
+		public override void ShowInterstitial(AdNetwork.MobMediationManager.ADZones adZone)
+		{
+			ShowInterstitial();
+		}
+
+		public override bool IsRewardedVideoAvalible(AdNetwork.MobMediationManager.ADZones adZone)
+		{
+			return HasPreloadedRewardedAd();
+		}
+
+		public override void ShowRewardedVideo(AdNetwork.MobMediationManager.ADZones adZone)
+		{
+			ShowRewardedAd();
+		}
+
+		#endregion
+
 		#region AppLovin Functions
 
 		private void OnEnable ()
@@ -161,6 +185,8 @@ namespace TORVATIA.SDK
 		{
 			if(hasPreloadedInterstitial())
 			{
+				// Set before the call, since the plugin's events may arrive during it.
+				adOnScreen = MobMediationSDK.AdType.Interstitial;
 				AppLovin.ShowInterstitial();
 			}
 			else
@@ -173,6 +199,7 @@ namespace TORVATIA.SDK
 		{
 			if(hasPreloadedRewardedAd())
 			{
+				adOnScreen = MobMediationSDK.AdType.Rewarded;
 				AppLovin.ShowRewardedInterstitial();
 			}
 			else
@@ -241,6 +268,8 @@ namespace TORVATIA.SDK
 				// called twice for one ad.
 				reFreezeGame();
 				if(AppLovinSDK.OnAdFinished != null) AppLovinSDK.OnAdFinished();
+				RaiseAdVideoFinished();
+				adOnScreen = MobMediationSDK.AdType.none;
 				if(!hasPreloadedInterstitial()) {
 					// adWasLoad is cleared only when no interstitial remains ready.
 					adWasLoad = false;
@@ -255,6 +284,7 @@ namespace TORVATIA.SDK
 				// Only time scale is restored here. For rewarded video, OnAdFinished comes from
 				// VIDEOSTOPPED.
 				reFreezeGame();
+				adOnScreen = MobMediationSDK.AdType.none;
 				if(!hasPreloadedRewardedAd()) {
 					AppLovin.LoadRewardedInterstitial();
 				}
@@ -278,6 +308,7 @@ namespace TORVATIA.SDK
 				// REWARDAPPROVED can arrive before USERCLOSEDEARLY. For one ad, listeners may then
 				// get true followed by false.
 				OnRewardVideoResult(true);
+				RaiseAdRewardedSuccess();
 			}
 			
 			else if (ev.Equals("REWARDREJECTED"))
@@ -319,6 +350,7 @@ namespace TORVATIA.SDK
 			CoreDataOptions.GameTimeScale = 0.0f;
 			CoreDataOptions.LockTimeScaleByAD = true;
 			if(AppLovinSDK.OnAdStarted != null) AppLovinSDK.OnAdStarted();
+			RaiseAdVideoStarted();
 		}
 		
 		/// <summary>
@@ -330,6 +362,7 @@ namespace TORVATIA.SDK
 			if(SplashDevMenu.isLogDebugInfo) Debug.Log("AppLovinManager.OnVideoFinished");
 			turnOnAudio();
 			if(AppLovinSDK.OnAdFinished != null) AppLovinSDK.OnAdFinished();
+			RaiseAdVideoFinished();
 		}
 
 		/// <summary>

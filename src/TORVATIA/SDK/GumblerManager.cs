@@ -1,7 +1,6 @@
 using UnityEngine;
 using TORVATIA.GumblerGame;
 using System.Collections.Generic;
-using RC.Debugging;
 
 
 namespace TORVATIA.SDK
@@ -72,85 +71,103 @@ namespace TORVATIA.SDK
 
 		public bool IsGumblerEnabled()
 		{
-			bool ret = false;
+			bool ret = Gumbler.isGumblerEnabled();
 			return ret;
 		}
 
+		/// <summary>
+		/// The platform answers through the callbacks below: whether it is enabled, then the match
+		/// it opens.
+		/// </summary>
 		public void StartOrInstallGumbler(GumblerUserInfo userInfo, Dictionary<string, string> gameSettings)
 		{
+			Gumbler.startOrInstallGumbler(userInfo, gameSettings, isGumblerEnabledCallback, openMatchCallback, reportAndReplayResultCallback);
 		}
 
 		public bool IsGumblerGame()
 		{
-			bool ret = false;
+			bool ret = Gumbler.isGumblerGame();
 			return ret;
 		}
 
 		public GumblerMatch GetMatch()
 		{
-			GumblerMatch match = new GumblerMatch();
+			GumblerMatch match = Gumbler.getMatch();
 			return match;
 		}
 
 		public void ReportMatchResult(long scoreValue, string scoreString)
 		{
+			Gumbler.reportMatchResult(scoreValue, scoreString);
 		}
 
 		public void ReportMatchResultJson(Dictionary<string, string> result)
 		{
+			Gumbler.reportMatchResultJson(result);
 		}
 
 
 		public void ReportOngoingMatchResult(long scoreValue, string scoreString, string gameStateString)
 		{
+			Gumbler.reportOngoingMatchResult(scoreValue, scoreString, gameStateString);
 		}
 
 		public void ReportOngoingMatchResultJson(Dictionary<string, string> result)
 		{
+			Gumbler.reportOngoingMatchResultJson(result);
 		}
 
 		public void SendEvent(string eventName)
 		{
+			Gumbler.sendEvent(eventName);
 		}
 
 		/// <summary>
-		/// Always false, so startTournament never takes its old-result branch.
+		/// True while a result the platform never received is pending; startTournament then
+		/// reports it instead of starting the match.
 		/// </summary>
 		public bool HasOldMatchResult()
 		{
-			bool ret = false;
+			bool ret = Gumbler.hasOldMatchResult();
 			return ret;
 		}
 
 		public GumblerMatchResult GetOldMatchResult()
 		{
-			// Built from null, the same as GumblerSDK returns before initialisation.
-			GumblerMatchResult result = new GumblerMatchResult (null);
+			// Built from null when nothing is pending, the same as GumblerSDK returns before
+			// initialisation.
+			GumblerMatchResult result = Gumbler.getOldMatchResult();
 			return result;
 		}
 
 		public void ReportOldMatchResult()
 		{
+			Gumbler.reportOldMatchResult();
 		}
 
 		public void ReportMatchResultAutoLoss(string reason)
 		{
+			Gumbler.reportMatchResultAutoLoss(reason);
 		}
 
 		public void SetCustomLocale(string customLocale)
 		{
+			Gumbler.setCustomLocale(customLocale);
 		}
 
 		public void SetCampaign(string campaign)
 		{
+			Gumbler.setCampaign(campaign);
 		}
 
 		public void ReportMatchResultAutoLossAndReplay(string reason)
 		{
+			Gumbler.reportMatchResultAutoLossAndReplay(reason);
 		}
 
 		public void ReportMatchResultJsonAndReplay(Dictionary<string, string> result)
 		{
+			Gumbler.reportMatchResultJsonAndReplay(result);
 		}
 
 		#endregion
@@ -158,14 +175,20 @@ namespace TORVATIA.SDK
 
 		private void isGumblerEnabledCallback (bool isGumblerEnabled)
 		{
+			Debug.Log ("GumblerManager.isGumblerEnabledCallback : " + isGumblerEnabled);
+			GumblerSDK.isEnabled = isGumblerEnabled;
+			GumblerSDK.isEnableEvent (isGumblerEnabled);
 		}
 
 		private void openMatchCallback (GumblerMatch match)
 		{
+			Debug.Log ("GumblerManager.openMatchCallback : match opened");
+			GumblerSDK.openMatchEvent (match);
 		}
 
 		private void reportAndReplayResultCallback (GumblerReportAndReplayResult result)
 		{
+			Debug.Log ("GumblerManager.reportAndReplayResultCallback : replaying: " + result.getIsReplaying ());
 		}
 		
 		private void customQueryCallback (Dictionary<string, string> queries)

@@ -3,7 +3,6 @@ using TORVATIA.UI;
 using TORVATIA.GumblerGame;
 using System;
 using System.Collections.Generic;
-using RC.Debugging;
 
 namespace TORVATIA.SDK
 {

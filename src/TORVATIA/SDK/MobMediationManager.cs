@@ -15,6 +15,11 @@ namespace TORVATIA.SDK
     {
         [SerializeField]
         AdNetwork.MobMediationManager mobMediationManager;
+        /// <summary>
+        /// Prefab of the AppLovin-only manager behind the calls without a zone.
+        /// </summary>
+        [SerializeField]
+        MobMediationManager levelEndMediationManager;
 
         /// <summary>
         /// These are raised by the manager's callbacks after its own cooldown and analytics
@@ -24,6 +29,16 @@ namespace TORVATIA.SDK
         public static AdVideoStarted OnAdVideoStarted = null;
         public static AdVideoFinished OnAdVideoFinished;
         public static AdRewardedSuccess OnAdRewardedSuccess;
+
+        /// <summary>
+        /// Raised by the AppLovin-only manager (MobMediationManager.2.cs) for the calls without a
+        /// zone; the invoke sites check them for null.
+        /// </summary>
+        public static AdRewardedVideoResult OnAdRewardedVideoResult;
+        public static AdInterstitialStarted OnAdInterstitialStarted;
+        public static AdInterstitialFinished OnAdInterstitialFinished;
+        public static AdRewardedVideoStarted OnAdRewardedVideoStarted;
+        public static AdRewardedVideoFinished OnAdRewardedVideoFinished;
 
         /// <summary>
         /// True from an ad's start callback until its finish callback.
@@ -41,6 +56,10 @@ namespace TORVATIA.SDK
             {
                 AdNetwork.MobMediationManager.Init(mobMediationManager);
                 WasInit = true;
+            }
+            if (levelEndMediationManager != null && !MobMediationManager.WasInit)
+            {
+                MobMediationManager.Init(levelEndMediationManager);
             }
         }
         #endregion
@@ -70,6 +89,23 @@ namespace TORVATIA.SDK
             if (AdNetwork.MobMediationManager.WasInit)
             {
                 AdNetwork.MobMediationManager.Instance.ShowRewarded(adZone, window_id);
+            }
+        }
+
+        public static bool IsRewardedVideoAvalible()
+        {
+            if (MobMediationManager.WasInit)
+            {
+                return MobMediationManager.Instance.IsRewardedAvalible();
+            }
+            return false;
+        }
+
+        public static void ShowRewardedVideo(string window_id)
+        {
+            if (MobMediationManager.WasInit)
+            {
+                MobMediationManager.Instance.ShowRewarded(window_id);
             }
         }
 
@@ -129,6 +165,11 @@ namespace TORVATIA.SDK
         public delegate void AdVideoStarted(AdType type);
         public delegate void AdVideoFinished(AdType type);
         public delegate void AdRewardedSuccess();
+        public delegate void AdRewardedVideoResult(bool success);
+        public delegate void AdInterstitialStarted();
+        public delegate void AdInterstitialFinished();
+        public delegate void AdRewardedVideoStarted();
+        public delegate void AdRewardedVideoFinished();
     }
 }   
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace TORVATIA.SDK
 {
-	public class UnityADSManager : BaseSDKManager
+	public class UnityADSManager : AdNetwork.AdNetwork
 	{
 		private static UnityADSManager instanceCache;
 		private UnityADSManager() {}
@@ -65,6 +65,26 @@ namespace TORVATIA.SDK
 
 		public void ShowADRewarded()
 		{
+		}
+
+		public override bool IsInterstitialAvalible(AdNetwork.MobMediationManager.ADZones adZone)
+		{
+			return IsReadyInterstitial();
+		}
+
+		public override void ShowInterstitial(AdNetwork.MobMediationManager.ADZones adZone)
+		{
+			ShowADInterstitial();
+		}
+
+		public override bool IsRewardedVideoAvalible(AdNetwork.MobMediationManager.ADZones adZone)
+		{
+			return IsReadyRewarded();
+		}
+
+		public override void ShowRewardedVideo(AdNetwork.MobMediationManager.ADZones adZone)
+		{
+			ShowADRewarded();
 		}
 	}
 }

@@ -1,0 +1,8 @@
+namespace RC.Currency
+{
+    public enum CurrencyType
+    {
+        COINS,
+        CRYSTALS,
+    }
+}

@@ -1,0 +1,7 @@
+namespace TORVATIA.Level {
+    public enum LevelType {
+        Standart,
+        SpecialEvent,
+        Tournament,
+    }
+}
