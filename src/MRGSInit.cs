@@ -115,22 +115,18 @@ public class MRGSManager:BaseSDKManager
 	private void registerUser(string gameUserId)
 	{
 		List<MRGSUsers.MRGSUser> users = MRGSUsers.getInstance().getAllUsers();
-		// Registration runs once for every stored user whose id differs, so with three other
-		// stored users it runs three times; with none stored it never runs.
-		foreach (var user in users)
+		// Registration runs once, and only when no stored user has this id, so a first start
+		// with no stored users registers the player.
+		if (!users.Exists(user => user.UserId.Equals(gameUserId)))
 		{
-			if (!user.UserId.Equals(gameUserId))
+			try
 			{
-				try
-				{
-					string result = MRGSUsers.getInstance().registerUserWithId(gameUserId);
-					Debug.Log("MRGSManager register user: [" + gameUserId + "] [" + result + "]");
-				}
-				catch (Exception e)
-				{
-					Debug.LogError("MRGS failed authorize user with id: " + gameUserId + (" ex: " + e.Message));
-				}
-
+				string result = MRGSUsers.getInstance().registerUserWithId(gameUserId);
+				Debug.Log("MRGSManager register user: [" + gameUserId + "] [" + result + "]");
+			}
+			catch (Exception e)
+			{
+				Debug.LogError("MRGS failed authorize user with id: " + gameUserId + (" ex: " + e.Message));
 			}
 
 		}

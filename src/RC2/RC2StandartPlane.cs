@@ -96,7 +96,7 @@ namespace RC2
 
         private void onClickAction()
         {
-            AudioManager.PlayFx( TORVATIA.AudioManager.ClipNameID.Click_base );
+            AudioManager.PlayFx( clickType );
         }
     }
 }

@@ -96,6 +96,9 @@ namespace AWSSDK.AWSKinesisFirehose
                 IsBackground = true
             }.Start(new bool[] { config.WriteLocalLogs, config.WriteKinesisLogs });
 
+            // Feeds every log message, from any thread, to the writer thread.
+            Application.logMessageReceivedThreaded += awsKinesisFirehose.LogMessageThreadedHandle;
+
             awsKinesisFirehose.LoadRequestQueueFromFile();
             awsKinesisFirehose.Send();
 
@@ -152,6 +155,7 @@ namespace AWSSDK.AWSKinesisFirehose
         {
             // Destroy takes the same path as quit.
             OnApplicationQuit();
+            Application.logMessageReceivedThreaded -= LogMessageThreadedHandle;
         }
 
         private void showApplicationAction()

@@ -53,6 +53,10 @@ namespace TORVATIA.Level {
         [SerializeField]
         private Color textOutlineColor = new Color(0f, 0f, 0f, 0f);
 
+        private void Awake() {
+            CoreDataShop.AllLevelsInfo[levelName] = this;
+        }
+
         public string LevelMenuPlaneName {
             get {
                 return levelMenuPlaneName;

@@ -83,7 +83,7 @@ namespace TORVATIA.SDK
             // under AdBeforeHours, and the fourth start is never blocked here.
             if (CoreData.MainData.CountOfStartingGame <= CoreDataSocial.AdBeforeStartsIteration)
             {
-                if (CoreData.TimeAfterInstall.Hours < CoreDataSocial.AdBeforeHours)
+                if (CoreData.TimeAfterInstall.TotalHours < CoreDataSocial.AdBeforeHours)
                 {
                     if (UI.SplashDevMenu.isLogDebugInfo) { Debug.Log("MobMediation.ShowInterstitial : MobMediation does not showed, CoreData.MainData.CountOfStartingGame: " + CoreData.MainData.CountOfStartingGame + " <= " + CoreDataSocial.AdBeforeStartsIteration); }
                     if (UI.SplashDevMenu.isLogDebugInfo) { Debug.Log("MobMediation.ShowInterstitial : MobMediation does not showed, CoreData.TimeAfterInstall: " + CoreData.TimeAfterInstall.TotalHours + " < " + CoreDataSocial.AdBeforeHours); }
