@@ -11,12 +11,14 @@ using TORVATIA;
 using TORVATIA.GumblerGame;
 using TORVATIA.Level;
 using TORVATIA.SDK;
+using TORVATIA.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
 public static class Program
 {
-    private const string USAGE = "usage: host <dev|daily|tournament> <levelId> [--seconds N] [--data DIR] [--match FILE]";
+    private const float FRAME_TIME = 0.02f;
+    private const string USAGE = "usage: host <dev|daily|tournament> <levelId> [--seconds N] [--data DIR] [--match FILE] [--end STATE]";
 
     public static int Main(string[] args)
     {
@@ -31,6 +33,7 @@ public static class Program
         Engine.PersistentDataPath = Path.GetFullPath(Option(args, "--data", Path.Combine(Path.GetTempPath(), "rover-host")));
         Directory.CreateDirectory(Engine.PersistentDataPath);
         string match = Option(args, "--match", null);
+        string end = Option(args, "--end", null);
         if (mode == "tournament" && match == null)
         {
             Console.Error.WriteLine("tournament needs --match FILE (the platform match's settings)");
@@ -57,7 +60,23 @@ public static class Program
                 SceneManager.LoadSceneAsync(SceneSwitcher.Scene.Game.ToString());
             }
 
-            Engine.Run(seconds);
+            // Unity's frames come at real time, so the NTP reply and the ad loader's cooldown
+            // arrive within the run as they would in the game.
+            // With --end the run ends as the race would (finish, fuelEmpty, pilotDown, ...) at
+            // 40% of the time, and the player taps the level-end screen at 90%.
+            for (float time = 0f; time < seconds; time += FRAME_TIME)
+            {
+                if (end != null && time < seconds * 0.4f && time + FRAME_TIME >= seconds * 0.4f)
+                {
+                    CoreData.gameState = (CoreData.GameState)Enum.Parse(typeof(CoreData.GameState), end);
+                }
+                if (end != null && time < seconds * 0.9f && time + FRAME_TIME >= seconds * 0.9f)
+                {
+                    TapLevelEndScreen();
+                }
+                Engine.Step(FRAME_TIME);
+                System.Threading.Thread.Sleep((int)(FRAME_TIME * 1000));
+            }
             Debug.Log("Host : level " + CoreData.CurrentLevel.levelID + " gravity " + Physics2D.gravity.y + " NTP date " + (NTP.IsOk ? NTP.Instance.DateNow.ToString("O") : "none"));
             Engine.SendApplicationQuit();
             Engine.Step();
@@ -80,14 +99,18 @@ public static class Program
     /// </summary>
     private static void Set(object target, string field, object value)
     {
-        Type type = target.GetType();
+        Field(target.GetType(), field).SetValue(target, value);
+    }
+
+    private static FieldInfo Field(Type type, string field)
+    {
         FieldInfo info = null;
         while (info == null && type != null)
         {
             info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             type = type.BaseType;
         }
-        info.SetValue(target, value);
+        return info;
     }
 
     private static T Prefab<T>() where T : Component
@@ -148,9 +171,59 @@ public static class Program
         NTP.RequestDate();
     }
 
+    private static void TapLevelEndScreen()
+    {
+        foreach (SplashLevelEnded screen in new SplashLevelEnded[] { UnityEngine.Object.FindObjectOfType<SplashFinish>(), UnityEngine.Object.FindObjectOfType<SplashLevelEnd>() })
+        {
+            if (screen != null)
+            {
+                Debug.Log("Host : tap on " + screen.name);
+                ((tk2dUIItem)Field(screen.GetType(), "screenItem").GetValue(screen)).SimulateClick();
+            }
+        }
+    }
+
     /// <summary>
-    /// The game scene (game mode objects and the level loader) and the level scenes, each with
-    /// its LevelInitial and LevelConfig.
+    /// A level-end screen as the scene holds it: every element it refers to is an object of its
+    /// own under the screen. Inactive until the game controller opens it.
+    /// </summary>
+    public static T Screen<T>(SplashLevelEnded.SplashName name) where T : SplashLevelEnded
+    {
+        GameObject go = new GameObject(name.ToString());
+        go.SetActive(false);
+        T screen = go.AddComponent<T>();
+        LevelEndedUIElements ui = new LevelEndedUIElements();
+        Fill(ui, go.transform);
+        Fill(screen, go.transform);
+        Set(screen, "UiElements", ui);
+        Set(screen, "splashName", name);
+        return screen;
+    }
+
+    private static void Fill(object target, Transform parent)
+    {
+        for (Type type = target.GetType(); type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+        {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                bool isObject = typeof(Component).IsAssignableFrom(field.FieldType) || field.FieldType == typeof(GameObject);
+                if (!isObject || field.FieldType == typeof(MonoBehaviour))
+                {
+                    continue;
+                }
+                GameObject element = new GameObject(field.Name);
+                element.transform.SetParent(parent, false);
+                object value = field.FieldType == typeof(GameObject) ? element
+                    : field.FieldType == typeof(Transform) ? element.transform
+                    : (object)element.AddComponent(field.FieldType);
+                field.SetValue(target, value);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The game scene (game mode objects, the race's controller with the level-end screens, and
+    /// the level loader) and the level scenes, each with its LevelInitial and LevelConfig.
     /// </summary>
     private static void RegisterScenes()
     {
@@ -161,6 +234,10 @@ public static class Program
             GameModeManager manager = game.AddComponent<GameModeManager>();
             manager.RoverMassIndicator = new GameObject("RoverMassIndicator").AddComponent<UIProgressBar>();
             manager.ChallengeMission = new GameModeManager.ChallengeMissionStruct();
+            GameController controller = game.AddComponent<GameController>();
+            Set(controller, "splashFinish", Screen<SplashFinish>(SplashLevelEnded.SplashName.SplashFinish));
+            Set(controller, "splashLevelEnd", Screen<SplashLevelEnd>(SplashLevelEnded.SplashName.SplashLevelEnd));
+            Set(controller, "rover", new GameObject("Rover").transform);
             LevelManager levelManager = game.AddComponent<LevelManager>();
             Set(levelManager, "bgLoader", game.AddComponent<BackgroundLoader>());
             game.SetActive(true);

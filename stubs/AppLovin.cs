@@ -1,6 +1,7 @@
 // Stand-in for the AppLovin Unity plugin (ad service): keeps the sdk key, the initialised flag, the
-// listener object's name and the load state of the interstitial and the rewarded video, and sends
-// the plugin's event strings to the listener as Unity messages, synchronously and in order.
+// listener object's name and the load state of the interstitial and the rewarded video (loads fail
+// while NoFill is set), and sends the plugin's event strings to the listener as Unity messages,
+// synchronously and in order.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,6 +16,12 @@ public static class AppLovin
     /// REWARDTIMEOUT or USERCLOSEDEARLY. It goes back to REWARDAPPROVED once used.
     /// </summary>
     public static string NextRewardResult = DefaultRewardResult;
+
+    /// <summary>
+    /// While set, the service has no ad to fill a load: loads fail with LOADINTERFAILED and
+    /// LOADREWARDEDFAILED and leave nothing ready.
+    /// </summary>
+    public static bool NoFill;
 
     public static string SdkKey { get; private set; }
     public static bool IsInitialized { get; private set; }
@@ -35,6 +42,7 @@ public static class AppLovin
     {
         sentEvents.Clear();
         NextRewardResult = DefaultRewardResult;
+        NoFill = false;
         SdkKey = null;
         IsInitialized = false;
         ListenerName = null;
@@ -65,14 +73,14 @@ public static class AppLovin
 
     public static void PreloadInterstitial()
     {
-        interstitialReady = IsInitialized;
-        Send(IsInitialized ? "LOADEDINTER" : "LOADINTERFAILED");
+        interstitialReady = IsInitialized && !NoFill;
+        Send(interstitialReady ? "LOADEDINTER" : "LOADINTERFAILED");
     }
 
     public static void LoadRewardedInterstitial()
     {
-        rewardedReady = IsInitialized;
-        Send(IsInitialized ? "LOADEDREWARDED" : "LOADREWARDEDFAILED");
+        rewardedReady = IsInitialized && !NoFill;
+        Send(rewardedReady ? "LOADEDREWARDED" : "LOADREWARDEDFAILED");
     }
 
     public static bool HasPreloadedInterstitial()

@@ -19,8 +19,8 @@ public static class Game
     {
         string dir = Path.Combine(Path.GetTempPath(), "rover-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
-        Engine.PersistentDataPath = dir;
         Engine.Reset();
+        Engine.PersistentDataPath = dir;
         AppLovin.Reset();
         MRGS.MRGService.Reset();
         Gumbler.Reset();

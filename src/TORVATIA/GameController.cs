@@ -7,8 +7,8 @@ namespace TORVATIA
 {
     /// <summary>
     /// The race's controller, on the game mode manager's object: the race buttons, the part
-    /// prefabs, the restart from a checkpoint and the fail screen shown again after a refuel
-    /// that came too late.
+    /// prefabs, the level-end screens opened as the run ends, the restart from a checkpoint and
+    /// the fail screen shown again after a refuel that came too late.
     /// </summary>
     public class GameController : MonoBehaviour
     {
@@ -24,12 +24,16 @@ namespace TORVATIA
 
         private static GameController instance;
 
+        private CoreData.GameState lastGameState;
+
         public SimpleBtn BtnPause;
         public SimpleBtn BtnMainMenu;
         public SimpleBtn BtnReset;
         public ShadowTextMesh RestartPriceMesh;
         public PartManager partManager = new PartManager();
 
+        [SerializeField]
+        private SplashFinish splashFinish;
         [SerializeField]
         private SplashLevelEnd splashLevelEnd;
         /// <summary>
@@ -59,6 +63,30 @@ namespace TORVATIA
         private void OnDisable()
         {
             SplashLevelEnd.OnCheckpointStartLoading -= checkpointStartLoading;
+        }
+
+        /// <summary>
+        /// When the run reaches the finish the game mode finishes and the finish screen opens; a
+        /// failure opens the fail screen.
+        /// </summary>
+        private void Update()
+        {
+            if (CoreData.gameState == lastGameState)
+                return;
+            lastGameState = CoreData.gameState;
+            switch (lastGameState)
+            {
+                case CoreData.GameState.finish:
+                    CoreData.gameMode.Finish();
+                    splashFinish.gameObject.SetActive(true);
+                    break;
+                case CoreData.GameState.fuelEmpty:
+                case CoreData.GameState.pilotDown:
+                case CoreData.GameState.timeIsOwer:
+                case CoreData.GameState.criticalAltitude:
+                    StartCoroutine("showSplashLevelEnd");
+                    break;
+            }
         }
 
         /// <summary>

@@ -521,7 +521,8 @@ namespace AWSSDK.AWSKinesisFirehose
             string hashString = config.LogLevels.Aggregate(string.Empty, (current, logLevel) => current + logLevel.ToString());
             hashString += config.StreamName + config.AccessKeyId + config.SecretAccessKey + config.Region + config.WriteLocalLogs + config.DeviceId + config.GameObjectName;
 
-            int hash = hashString.GetHashCode();
+            // A stable hash: string.GetHashCode() changes with every .NET process.
+            int hash = hashString.Aggregate(0, (current, c) => unchecked(current * 31 + c));
             hashString = hash.ToString("X");
 
             return hashString;

@@ -1,5 +1,3 @@
-using TORVATIA;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace RC.CarElement
@@ -51,30 +49,6 @@ namespace RC.CarElement
         public int PriceOfCheckpoint()
         {
             return basePrice * (countOfTry + 1);
-        }
-
-        /// <summary>
-        /// Called when the rover reaches the checkpoint: the run is saved and this becomes the
-        /// checkpoint to restart from.
-        /// </summary>
-        public void TakeCheckpoint()
-        {
-            CoreData.LevelData level = CoreData.CurrentLevel;
-            checkpointSettings.energy                 = level.energy;
-            checkpointSettings.energyLimit            = level.energyLimit;
-            checkpointSettings.energyRealLimit        = level.energyRealLimit;
-            checkpointSettings.turboIsActivated       = level.turboIsActivated;
-            checkpointSettings.anyPartWasBroken       = level.anyPartWasBroken;
-            checkpointSettings.cabinRoofIsAlive       = RoofJoint.EnableRoofJoint;
-            checkpointSettings.mileage                = level.mileage;
-            checkpointSettings.progress               = level.progress;
-            checkpointSettings.totalDistanceTravelled = level.totalDistanceTravelled;
-            checkpointSettings.lastTimePointIndex     = level.RealTimePoint.Count;
-            RoverImpact.checkPointSavedcountOfActivePart = new Dictionary<CoreDataShop.PartType, int>(RoverImpact.countOfActivePart);
-
-            LastTakenCheckpoint = this;
-            if (TORVATIA.UI.SplashDevMenu.isLogDebugInfo)
-                Debug.Log("CheckPoint.TakeCheckpoint : " + name + " mileage " + level.mileage);
         }
     }
 }

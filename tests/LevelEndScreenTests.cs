@@ -1,0 +1,355 @@
+using System;
+using System.Reflection;
+using RC.CarElement;
+using RC.Currency;
+using TORVATIA;
+using TORVATIA.SDK;
+using TORVATIA.UI;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The level-end screens as the scene holds them: every inspector reference an object of its
+/// own under the screen, the game controller that opens them, and the loader's rewarded video
+/// chain (MobMediationSDK, the level-end MobMediationManager, AppLovinSDK, the AppLovin plugin).
+/// </summary>
+public static class LevelEndScene
+{
+    public static SplashFinish Finish;
+    public static SplashLevelEnd Fail;
+    public static GameController Controller;
+
+    public static void Build(GameMode mode)
+    {
+        CoreData.gameMode = mode;
+        CheckPoint.LastTakenCheckpoint = null;
+
+        GameObject loader = new GameObject("Loader");
+        loader.SetActive(false);
+        AppLovinSDK appLovinSDK = loader.AddComponent<AppLovinSDK>();
+        Game.Set(appLovinSDK, "appLovinManager", Game.Prefab<AppLovinManager>());
+        TORVATIA.SDK.MobMediationManager levelEnd = Game.Prefab<TORVATIA.SDK.MobMediationManager>();
+        Game.Set(levelEnd, "applovinSDK", appLovinSDK);
+        MobMediationSDK sdk = loader.AddComponent<MobMediationSDK>();
+        Game.Set(sdk, "levelEndMediationManager", levelEnd);
+        loader.SetActive(true);
+        sdk.Init();
+
+        Finish = Screen<SplashFinish>(SplashLevelEnded.SplashName.SplashFinish);
+        Fail = Screen<SplashLevelEnd>(SplashLevelEnded.SplashName.SplashLevelEnd);
+        Controller = Game.Inactive<GameController>();
+        Game.Set(Controller, "splashFinish", Finish);
+        Game.Set(Controller, "splashLevelEnd", Fail);
+        Game.Set(Controller, "rover", new GameObject("Rover").transform);
+        Controller.gameObject.SetActive(true);
+        Engine.Step();
+    }
+
+    public static LevelEndedUIElements Ui(SplashLevelEnded screen)
+    {
+        return Game.Get<LevelEndedUIElements>(screen, "UiElements");
+    }
+
+    public static T Part<T>(object screen, string field)
+    {
+        return Game.Get<T>(screen, field);
+    }
+
+    public static void Click(Component button)
+    {
+        button.GetComponent<tk2dUIItem>().SimulateClick();
+    }
+
+    public static CheckPoint TakenCheckpoint()
+    {
+        CheckPoint checkPoint = new GameObject("CheckPoint_1").AddComponent<CheckPoint>();
+        checkPoint.transform.position = new Vector3(30f, 2f, 0f);
+        checkPoint.checkpointSettings.energy = 40f;
+        checkPoint.checkpointSettings.energyRealLimit = 80f;
+        checkPoint.checkpointSettings.mileage = 60f;
+        CheckPoint.LastTakenCheckpoint = checkPoint;
+        return checkPoint;
+    }
+
+    private static T Screen<T>(SplashLevelEnded.SplashName name) where T : SplashLevelEnded
+    {
+        T screen = Game.Inactive<T>();
+        LevelEndedUIElements ui = new LevelEndedUIElements();
+        Fill(ui, screen.transform);
+        Fill(screen, screen.transform);
+        Game.Set(screen, "UiElements", ui);
+        Game.Set(screen, "splashName", name);
+        return screen;
+    }
+
+    private static void Fill(object target, Transform parent)
+    {
+        for (Type type = target.GetType(); type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+        {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                bool isObject = typeof(Component).IsAssignableFrom(field.FieldType) || field.FieldType == typeof(GameObject);
+                if (!isObject || field.FieldType == typeof(MonoBehaviour))
+                    continue;
+                GameObject go = new GameObject(field.Name);
+                go.transform.SetParent(parent, false);
+                object value = field.FieldType == typeof(GameObject) ? go
+                    : field.FieldType == typeof(Transform) ? go.transform
+                    : (object)go.AddComponent(field.FieldType);
+                field.SetValue(target, value);
+            }
+        }
+    }
+}
+
+public class FinishScreenTests
+{
+    [Fact]
+    public void DailyFinishOpensTheScreenPaysOnceAndWaitsForTheIntroBeforeClicks()
+    {
+        Game.Fresh();
+        LevelEndScene.Build(CoreData.GameModes.DailyChallenges);
+        CoreData.CurrentLevel.Coin = 7;
+        CoreData.CurrentLevel.mileage = 321f;
+        int finishes = CoreData.GameModes.DailyChallenges.countOfFinish;
+
+        CoreData.gameState = CoreData.GameState.finish;
+        Engine.Step();
+        SplashFinish finish = LevelEndScene.Finish;
+        Assert.True(finish.gameObject.activeSelf);
+        Assert.Equal(71, LevelEndScene.Part<tk2dSprite>(finish, "HeaderSprite").spriteId);
+        Assert.Equal(10, CurrencyManager.GetCurrency(CurrencyType.CRYSTALS).BalanceItem);
+        Assert.Equal(1, CoreData.SpinsAvailable);
+
+        LevelEndScene.Click(LevelEndScene.Part<tk2dUIItem>(finish, "screenItem"));
+        Assert.Equal(CoreData.GameState.finish, CoreData.gameState);
+
+        Engine.Run(3f);
+        LevelEndedUIElements ui = LevelEndScene.Ui(finish);
+        Assert.True(LevelEndScene.Part<GameObject>(finish, "completeHintContainer").activeSelf);
+        Assert.True(ui.CoinsTr.gameObject.activeSelf);
+        Assert.True(ui.adButton.gameObject.activeSelf);
+        Assert.Equal("321", ui.DistanceMesh.text);
+
+        finish.gameObject.SetActive(false);
+        finish.gameObject.SetActive(true);
+        Engine.Run(3f);
+        Assert.Equal(10, CurrencyManager.GetCurrency(CurrencyType.CRYSTALS).BalanceItem);
+        Assert.Equal(finishes + 1, CoreData.GameModes.DailyChallenges.countOfFinish);
+
+        LevelEndScene.Click(LevelEndScene.Part<tk2dUIItem>(finish, "screenItem"));
+        Assert.Equal(CoreData.GameState.mainMenu, CoreData.gameState);
+    }
+
+    [Theory]
+    [InlineData("REWARDAPPROVED", 50)]
+    [InlineData("USERCLOSEDEARLY", 0)]
+    public void AdButtonPaysTheModesBonusOnlyForAWatchedVideoAndHidesAfterAnyResult(string result, int coins)
+    {
+        Game.Fresh();
+        LevelEndScene.Build(CoreData.GameModes.Dev);
+        CoreData.gameState = CoreData.GameState.finish;
+        Engine.Run(3f);
+        LevelEndedUIElements ui = LevelEndScene.Ui(LevelEndScene.Finish);
+        Assert.True(ui.adButton.gameObject.activeSelf);
+
+        AppLovin.NextRewardResult = result;
+        LevelEndScene.Click(ui.adButton);
+
+        Assert.Contains(result, AppLovin.SentEvents);
+        Assert.Equal(coins, CurrencyManager.GetCurrency(CurrencyType.COINS).BalanceItem);
+        Assert.False(ui.adButton.gameObject.activeSelf);
+        Assert.False(ui.adText.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void NoAdButtonWhenTheRunAlreadyHadItsVideo()
+    {
+        Game.Fresh();
+        LevelEndScene.Build(CoreData.GameModes.Dev);
+        CoreData.CurrentLevel.alreadyActiveVideo = true;
+        CoreData.gameState = CoreData.GameState.finish;
+        Engine.Run(3f);
+
+        Assert.False(LevelEndScene.Ui(LevelEndScene.Finish).adButton.gameObject.activeSelf);
+        Assert.True(LevelEndScene.Part<bool>(LevelEndScene.Finish, "buttonIsActive"));
+    }
+}
+
+public class FailScreenTests
+{
+    [Theory]
+    [InlineData(CoreData.GameState.pilotDown, 72, TextPresets.PILOT_DOWN)]
+    [InlineData(CoreData.GameState.fuelEmpty, 73, TextPresets.FUEL_EMPTY)]
+    [InlineData(CoreData.GameState.timeIsOwer, 69, TextPresets.TIME_IS_OVER)]
+    [InlineData(CoreData.GameState.criticalAltitude, 72, TextPresets.PILOT_DOWN)]
+    public void FailureOpensTheScreenAfterTheCrashWithItsReason(CoreData.GameState state, int sprite, string hint)
+    {
+        Game.Fresh();
+        LevelEndScene.Build(CoreData.GameModes.Dev);
+
+        CoreData.gameState = state;
+        Engine.Run(0.5f);
+        Assert.False(LevelEndScene.Fail.gameObject.activeSelf);
+        Engine.Run(1f);
+
+        Assert.True(LevelEndScene.Fail.gameObject.activeSelf);
+        Assert.False(LevelEndScene.Finish.gameObject.activeSelf);
+        Assert.Equal(sprite, LevelEndScene.Part<tk2dSprite>(LevelEndScene.Fail, "HeaderSprite").spriteId);
+        Assert.Equal(TextPresets.Get(hint), LevelEndScene.Part<tk2dTextMesh>(LevelEndScene.Fail, "failureReasonHint").text);
+    }
+
+    [Theory]
+    [InlineData(150, true)]
+    [InlineData(99, false)]
+    public void CheckpointForCoinsRestartsWithEnoughCoinsElseShowsTheMissingPrice(int balance, bool restarts)
+    {
+        Game.Fresh();
+        LevelEndScene.Build(CoreData.GameModes.Dev);
+        MessageBox box = Game.Inactive<MessageBox>();
+        box.gameObject.SetActive(true);
+        box.gameObject.SetActive(false);
+        CurrencyManager.GetCurrency(CurrencyType.COINS).BalanceItem = balance;
+        CheckPoint checkPoint = LevelEndScene.TakenCheckpoint();
+        CoreData.CurrentLevel.energy = 0f;
+        CoreData.CurrentLevel.mileage = 90f;
+        CoreData.gameState = CoreData.GameState.pilotDown;
+        Engine.Run(3f);
+        SplashLevelEnd fail = LevelEndScene.Fail;
+        Assert.True(LevelEndScene.Part<Transform>(fail, "checkPointContainer").gameObject.activeSelf);
+        Assert.Equal("100" + TextPresets.COINS, LevelEndScene.Part<tk2dTextMesh>(fail, "checkPointBtnCoinsTextmesh").text);
+
+        LevelEndScene.Click(LevelEndScene.Part<SimpleBtn>(fail, "checkPointBtnCoins"));
+
+        Assert.Equal(!restarts, fail.gameObject.activeSelf);
+        Assert.Equal(!restarts, box.gameObject.activeSelf);
+        if (restarts)
+        {
+            Assert.Equal(CoreData.GameState.restartFromCheckpoint, CoreData.gameState);
+            Assert.Equal(50, CurrencyManager.GetCurrency(CurrencyType.COINS).BalanceItem);
+            Assert.Equal(40f, CoreData.CurrentLevel.energy);
+            Assert.Equal(60f, CoreData.CurrentLevel.mileage);
+            Assert.Equal(1, checkPoint.countOfTry);
+            Assert.Equal(checkPoint.transform.position, Game.Get<Transform>(LevelEndScene.Controller, "rover").position);
+        }
+        else
+        {
+            Assert.Equal(100, box.ShownItem.Money);
+            Assert.Equal(CoreData.GameState.pilotDown, CoreData.gameState);
+        }
+    }
+
+    [Theory]
+    [InlineData("REWARDAPPROVED", true)]
+    [InlineData("REWARDREJECTED", false)]
+    public void CheckpointVideoRestartsFromTheCheckpointOnlyWhenWatched(string result, bool restarts)
+    {
+        Game.Fresh();
+        LevelEndScene.Build(CoreData.GameModes.Dev);
+        LevelEndScene.TakenCheckpoint();
+        CoreData.gameState = CoreData.GameState.fuelEmpty;
+        Engine.Run(3f);
+
+        AppLovin.NextRewardResult = result;
+        LevelEndScene.Click(LevelEndScene.Part<SimpleBtn>(LevelEndScene.Fail, "checkPointBtnVideo"));
+
+        Assert.Equal(!restarts, LevelEndScene.Fail.gameObject.activeSelf);
+        Assert.Equal(restarts ? 40f : 0f, CoreData.CurrentLevel.energy);
+        Assert.Equal(restarts ? CoreData.GameState.restartFromCheckpoint : CoreData.GameState.fuelEmpty, CoreData.gameState);
+        Assert.Equal(0, CoreData.CurrentLevel.countOfRefuel);
+    }
+
+    [Theory]
+    [InlineData(CoreData.GameState.fuelEmpty, "REWARDAPPROVED", 80f, 0, CoreData.GameState.returnToGame)]
+    [InlineData(CoreData.GameState.pilotDown, "REWARDAPPROVED", 0f, 50, CoreData.GameState.pilotDown)]
+    [InlineData(CoreData.GameState.fuelEmpty, "REWARDTIMEOUT", 0f, 0, CoreData.GameState.fuelEmpty)]
+    [InlineData(CoreData.GameState.timeIsOwer, "USERCLOSEDEARLY", 0f, 0, CoreData.GameState.timeIsOwer)]
+    public void AdVideoRefuelsAnEmptyTankElsePaysCoinsAndAFailedVideoGivesNothing(CoreData.GameState state, string result, float energy, int coins, CoreData.GameState after)
+    {
+        Game.Fresh();
+        LevelEndScene.Build(CoreData.GameModes.Dev);
+        CoreData.CurrentLevel.energyRealLimit = 80f;
+        CoreData.gameState = state;
+        Engine.Run(3f);
+        LevelEndedUIElements ui = LevelEndScene.Ui(LevelEndScene.Fail);
+        Assert.True(ui.adButton.gameObject.activeSelf);
+
+        AppLovin.NextRewardResult = result;
+        LevelEndScene.Click(ui.adButton);
+
+        Assert.Equal(energy, CoreData.CurrentLevel.energy);
+        Assert.Equal(energy > 0 ? 1 : 0, CoreData.CurrentLevel.countOfRefuel);
+        Assert.Equal(coins, CurrencyManager.GetCurrency(CurrencyType.COINS).BalanceItem);
+        Assert.Equal(coins > 0 ? 1 : 0, CoreData.TodayAdViewsCount);
+        Assert.Equal(after, CoreData.gameState);
+        Assert.Equal(energy == 0, LevelEndScene.Fail.gameObject.activeSelf);
+        Assert.False(ui.adButton.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void RefuelAfterTheRoverCrashedShowsTheScreenAgain()
+    {
+        Game.Fresh();
+        LevelEndScene.Build(CoreData.GameModes.Dev);
+        CoreData.gameState = CoreData.GameState.fuelEmpty;
+        Engine.Run(3f);
+        CoreData.gameState = CoreData.GameState.pilotDown;
+        Engine.Step();
+
+        LevelEndScene.Click(LevelEndScene.Ui(LevelEndScene.Fail).adButton);
+        Assert.False(LevelEndScene.Fail.gameObject.activeSelf);
+        Engine.Run(1.5f);
+
+        Assert.True(LevelEndScene.Fail.gameObject.activeSelf);
+        Assert.Equal(1, CoreData.CurrentLevel.countOfRefuel);
+    }
+
+    [Fact]
+    public void ReplaysButtonOpensTheLevelsReplaysWhileRecording()
+    {
+        Game.Fresh();
+        LevelEndScene.Build(CoreData.GameModes.Dev);
+        CoreData.CurrentLevel.levelID = 5;
+        CoreDataOptions.EveryplayActive = true;
+        EveryplaySDK.StopRecording();
+        EveryplaySDK.StartRecording();
+        CoreData.gameState = CoreData.GameState.pilotDown;
+        Engine.Run(3f);
+        SimpleBtn replays = LevelEndScene.Part<SimpleBtn>(LevelEndScene.Fail, "btnWatchLevelReplays");
+        Assert.True(replays.gameObject.activeSelf);
+
+        LevelEndScene.Click(replays);
+
+        Assert.Equal(URLPresets.EveryplayLevelRequest.Replace(TextPresets.TEXT, ((TORVATIA.Level.LevelName)5).ToString()), Assert.Single(Application.OpenedURLs));
+    }
+}
+
+public class LevelEndedElementsTests
+{
+    [Theory]
+    [InlineData(-1, false)]
+    [InlineData(9, true)]
+    public void ScreenShowsDistanceWithTheRecordLabelAfterItAndTheAdButtonWithItsIcon(int iconSprite, bool iconShown)
+    {
+        Game.Fresh();
+        LevelEndScene.Build(CoreData.GameModes.Dev);
+        CoreData.CurrentLevel.mileage = 4321f;
+        LevelEndedUIElements ui = LevelEndScene.Ui(LevelEndScene.Fail);
+        ui.adIconSpriteId = iconSprite;
+        Vector3 adRest = new Vector3(1f, 2f, 0f);
+        ui.adButton.transform.localPosition = adRest;
+
+        CoreData.gameState = CoreData.GameState.pilotDown;
+        Engine.Run(2.5f);
+        Assert.True(ui.adButton.transform.localPosition.x > adRest.x);
+        Assert.False(ui.adText.gameObject.activeSelf);
+        Engine.Run(1.5f);
+
+        Assert.Equal(TextFormatter.FormatNumber(4321), ui.DistanceMesh.text);
+        Assert.Equal(ui.DistanceMesh.getTextLenght() + 0.2f, ui.RecordMLabelTr.localPosition.x, 4);
+        Assert.Equal(adRest, ui.adButton.transform.localPosition);
+        Assert.True(ui.adText.gameObject.activeSelf);
+        Assert.Equal(iconShown, ui.adIcon.gameObject.activeSelf);
+        Assert.Equal(iconShown ? 9 : 0, ui.adIcon.spriteId);
+    }
+}
