@@ -62,10 +62,15 @@ public static class Program
 
             // Unity's frames come at real time, so the NTP reply and the ad loader's cooldown
             // arrive within the run as they would in the game.
-            // With --end the run ends as the race would (finish, fuelEmpty, pilotDown, ...) at
-            // 40% of the time, and the player taps the level-end screen at 90%.
+            // With --end the player presses go at 20% of the time, the run ends as the race
+            // would (finish, fuelEmpty, pilotDown, ...) at 40%, and the player taps the level-end
+            // screen at 90%.
             for (float time = 0f; time < seconds; time += FRAME_TIME)
             {
+                if (end != null && time < seconds * 0.2f && time + FRAME_TIME >= seconds * 0.2f)
+                {
+                    CoreData.gameMode.TryRunGame();
+                }
                 if (end != null && time < seconds * 0.4f && time + FRAME_TIME >= seconds * 0.4f)
                 {
                     CoreData.gameState = (CoreData.GameState)Enum.Parse(typeof(CoreData.GameState), end);
@@ -234,6 +239,13 @@ public static class Program
             GameModeManager manager = game.AddComponent<GameModeManager>();
             manager.RoverMassIndicator = new GameObject("RoverMassIndicator").AddComponent<UIProgressBar>();
             manager.ChallengeMission = new GameModeManager.ChallengeMissionStruct();
+            object endLevel = manager.EndLevel;
+            Fill(endLevel, game.transform);
+            manager.EndLevel = (GameModeManager.EndLevelStruct)endLevel;
+            manager.RoverDataModel = new GameObject("RoverDataModel");
+            manager.RoverDataModel.AddComponent<RoverDataModel>();
+            manager.BuildAreaUIView = new GameObject("BuildAreaUIView");
+            manager.BuildAreaUIView.AddComponent<BuildAreaUIView>();
             GameController controller = game.AddComponent<GameController>();
             Set(controller, "splashFinish", Screen<SplashFinish>(SplashLevelEnded.SplashName.SplashFinish));
             Set(controller, "splashLevelEnd", Screen<SplashLevelEnd>(SplashLevelEnded.SplashName.SplashLevelEnd));

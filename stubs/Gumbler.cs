@@ -273,7 +273,7 @@ public static class Gumbler
     {
         if (!Offline)
         {
-            results.Add(Entry(KindOngoing, result));
+            Report(KindOngoing, result);
         }
     }
 
@@ -376,6 +376,7 @@ public static class Gumbler
             return false;
         }
         results.Add(Entry(kind, result));
+        Debug.Log("Gumbler.Report : " + kind + " result " + Newtonsoft.Json.JsonConvert.SerializeObject(result));
         return true;
     }
 

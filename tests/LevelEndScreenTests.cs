@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using RC.CarElement;
 using RC.Currency;
 using TORVATIA;
@@ -35,8 +34,8 @@ public static class LevelEndScene
         loader.SetActive(true);
         sdk.Init();
 
-        Finish = Screen<SplashFinish>(SplashLevelEnded.SplashName.SplashFinish);
-        Fail = Screen<SplashLevelEnd>(SplashLevelEnded.SplashName.SplashLevelEnd);
+        Finish = Program.Screen<SplashFinish>(SplashLevelEnded.SplashName.SplashFinish);
+        Fail = Program.Screen<SplashLevelEnd>(SplashLevelEnded.SplashName.SplashLevelEnd);
         Controller = Game.Inactive<GameController>();
         Game.Set(Controller, "splashFinish", Finish);
         Game.Set(Controller, "splashLevelEnd", Fail);
@@ -69,36 +68,6 @@ public static class LevelEndScene
         checkPoint.checkpointSettings.mileage = 60f;
         CheckPoint.LastTakenCheckpoint = checkPoint;
         return checkPoint;
-    }
-
-    private static T Screen<T>(SplashLevelEnded.SplashName name) where T : SplashLevelEnded
-    {
-        T screen = Game.Inactive<T>();
-        LevelEndedUIElements ui = new LevelEndedUIElements();
-        Fill(ui, screen.transform);
-        Fill(screen, screen.transform);
-        Game.Set(screen, "UiElements", ui);
-        Game.Set(screen, "splashName", name);
-        return screen;
-    }
-
-    private static void Fill(object target, Transform parent)
-    {
-        for (Type type = target.GetType(); type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
-        {
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                bool isObject = typeof(Component).IsAssignableFrom(field.FieldType) || field.FieldType == typeof(GameObject);
-                if (!isObject || field.FieldType == typeof(MonoBehaviour))
-                    continue;
-                GameObject go = new GameObject(field.Name);
-                go.transform.SetParent(parent, false);
-                object value = field.FieldType == typeof(GameObject) ? go
-                    : field.FieldType == typeof(Transform) ? go.transform
-                    : (object)go.AddComponent(field.FieldType);
-                field.SetValue(target, value);
-            }
-        }
     }
 }
 

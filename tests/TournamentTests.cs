@@ -334,7 +334,11 @@ public class TournamentModeTests
         Tournament.Scene();
         Level.maxLevelLenght = 250.5f;
         if (started)
-            mode.StartGame();
+        {
+            // Go: the rover preset starts at once and the race's controller starts the run.
+            mode.TryRunGame();
+            Engine.Step();
+        }
         Engine.Run(1.5f);
         Level.mileage = 123.4567f;
 

@@ -66,8 +66,8 @@ namespace TORVATIA
         }
 
         /// <summary>
-        /// When the run reaches the finish the game mode finishes and the finish screen opens; a
-        /// failure opens the fail screen.
+        /// A run that starts starts the game mode's run; when the run reaches the finish the game
+        /// mode finishes and the finish screen opens; a failure opens the fail screen.
         /// </summary>
         private void Update()
         {
@@ -76,6 +76,9 @@ namespace TORVATIA
             lastGameState = CoreData.gameState;
             switch (lastGameState)
             {
+                case CoreData.GameState.startGame:
+                    CoreData.gameMode.StartGame();
+                    break;
                 case CoreData.GameState.finish:
                     CoreData.gameMode.Finish();
                     splashFinish.gameObject.SetActive(true);
