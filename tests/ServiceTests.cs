@@ -309,6 +309,8 @@ public class FirehoseTests
         Game.Fresh();
         AwsKinesisFirehose firehose = AwsKinesisFirehose.Create(Config("Capture"));
         string hash = firehose.gameObject.name.Substring("Capture_".Length);
+        // The log writer's thread opens its files.
+        Services.WaitFor(() => Directory.GetFiles(DataPath, "*." + hash).Length > 0);
         string firehoseFile = Directory.GetFiles(DataPath, "*." + hash).Single();
         string localFile = Path.Combine(DataPath, hash + "_output.log");
 
