@@ -32,14 +32,6 @@ namespace DG.Tweening
             EnsureRunner();
         }
 
-        /// <summary>
-        /// Tweens still running; a tween is gone once it has finished or its target was destroyed.
-        /// </summary>
-        public static int TotalPlayingTweens()
-        {
-            return tweens.Count;
-        }
-
         internal static void Add(Tweener tween)
         {
             EnsureRunner();

@@ -78,16 +78,8 @@ public class GumblerMatch
 
 public class GumblerMatchResult
 {
-    private readonly object data;
-
     public GumblerMatchResult(object data)
     {
-        this.data = data;
-    }
-
-    public object getData()
-    {
-        return data;
     }
 }
 
@@ -114,7 +106,6 @@ public static class Gumbler
     public const string KindReplay = "replay";
 
     private static readonly List<KeyValuePair<string, Dictionary<string, string>>> results = new List<KeyValuePair<string, Dictionary<string, string>>>();
-    private static readonly List<string> events = new List<string>();
     private static readonly Queue<KeyValuePair<int, Action>> callbacks = new Queue<KeyValuePair<int, Action>>();
     private static GumblerCallbackRunner runner;
 
@@ -152,15 +143,9 @@ public static class Gumbler
         get { return results; }
     }
 
-    public static IReadOnlyList<string> Events
-    {
-        get { return events; }
-    }
-
     public static void Reset()
     {
         results.Clear();
-        events.Clear();
         callbacks.Clear();
         isEnabledCallback = null;
         openMatchCallback = null;
@@ -313,7 +298,7 @@ public static class Gumbler
 
     public static void sendEvent(string eventName)
     {
-        events.Add(eventName);
+        Debug.Log("Gumbler.sendEvent : " + eventName);
     }
 
     public static void setCustomLocale(string customLocale)

@@ -1,4 +1,4 @@
-// Stand-in for the MRGS SDK (My.com analytics, user and payment service): the service starts and
+// Stand-in for the MRGS SDK (an analytics, user and payment service): the service starts and
 // stops, keeps the users registered with it, authorizes a registered one and records the payment
 // info it is sent. All state lives in memory and can be read; MRGService.Reset clears it for tests.
 using System;

@@ -59,8 +59,6 @@ namespace UnityEngine
 
         public static string persistentDataPath => Engine.PersistentDataPath;
 
-        public static string LastOpenedURL => OpenedURLs.Count == 0 ? null : OpenedURLs[OpenedURLs.Count - 1];
-
         public static void OpenURL(string url)
         {
             OpenedURLs.Add(url);
@@ -148,10 +146,8 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? string.Empty);
 
         public static bool HasKey(string key)
@@ -170,15 +166,6 @@ namespace UnityEngine
                 {
                     Save();
                 }
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (sync)
-            {
-                Prefs.Clear();
-                Save();
             }
         }
 
@@ -254,7 +241,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
 
         public void Invoke()
         {

@@ -26,7 +26,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
         internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
@@ -38,7 +37,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1f : 0f;
 
         internal void Complete() => isDone = true;
     }
@@ -320,7 +318,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            Coroutine co = new Coroutine { owner = owner, methodName = methodName };
             co.stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -479,7 +477,7 @@ namespace UnityEngine
         // ---- instantiate ----
 
         // Clones the original's object with its children and every component's field values.
-        internal static Object Clone(Object original, Transform parent)
+        internal static Object Clone(Object original)
         {
             if (!original)
             {
@@ -495,10 +493,6 @@ namespace UnityEngine
                 {
                     CopyFields(pair.Key, pair.Value, map);
                 }
-            }
-            if (!ReferenceEquals(parent, null))
-            {
-                clone.transform.SetParent(parent, false);
             }
             foreach (Object copy in map.Values)
             {
@@ -678,8 +672,5 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Engine.LoadScene(sceneName, mode);
-
-        // As in Unity, the scene is built on the next frame.
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Engine.LoadScene(sceneName, mode);
     }
 }

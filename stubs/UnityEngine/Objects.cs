@@ -49,13 +49,10 @@ namespace UnityEngine
         public override string ToString() => name + " (" + GetType().FullName + ")";
         private static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent);
-        public static Object Instantiate(Object original) => Engine.Clone(original, null);
+        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original);
 
         // Deferred to the end of the current frame, as in Unity.
         public static void Destroy(Object obj) => Engine.QueueDestroy(obj);
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -85,7 +82,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
     }
 
     public class Behaviour : Component
@@ -136,9 +132,7 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, co => co.methodName == methodName);
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, co => co.routine == routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, co => co == routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this, co => true);
     }
 
     public sealed class GameObject : Object
@@ -160,7 +154,6 @@ namespace UnityEngine
         }
 
         public Transform transform => ownTransform;
-        public GameObject gameObject => this;
         public bool activeSelf => activeFlag;
 
         public bool activeInHierarchy
@@ -248,7 +241,6 @@ namespace UnityEngine
             return null;
         }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
 
         // Calls the named method (any visibility) on every MonoBehaviour of this active object.
@@ -298,7 +290,6 @@ namespace UnityEngine
         }
 
         public Transform root => ReferenceEquals(parentTransform, null) ? this : parentTransform.root;
-        public void SetParent(Transform parent) => SetParent(parent, true);
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
@@ -324,12 +315,10 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled = true;
     }
 
     public class BoxCollider : Collider
     {
-        public Vector3 center = Vector3.zero;
         public Vector3 size = Vector3.one;
     }
 }

@@ -23,11 +23,6 @@ namespace TORVATIA.SDK
             get { return state != RecordingState.stopped; }
         }
 
-        public static bool IsPaused
-        {
-            get { return state == RecordingState.paused; }
-        }
-
         /// <summary>
         /// A recording already in the buffer is kept; callers stop it first to start a new one.
         /// </summary>
