@@ -102,23 +102,28 @@ public static class Program
     /// <summary>
     /// The inspector's part: sets a serialized field, private or not, on a component.
     /// </summary>
-    private static void Set(object target, string field, object value)
+    public static void Set(object target, string field, object value)
     {
         Field(target.GetType(), field).SetValue(target, value);
     }
 
-    private static FieldInfo Field(Type type, string field)
+    /// <summary>
+    /// The field of that name on the type or its bases, instance or static, public or not.
+    /// </summary>
+    public static FieldInfo Field(Type type, string field)
     {
-        FieldInfo info = null;
-        while (info == null && type != null)
+        for (Type t = type; t != null; t = t.BaseType)
         {
-            info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            type = type.BaseType;
+            FieldInfo info = t.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            if (info != null)
+            {
+                return info;
+            }
         }
-        return info;
+        throw new ArgumentException(type.Name + " has no field " + field);
     }
 
-    private static T Prefab<T>() where T : Component
+    public static T Prefab<T>() where T : Component
     {
         return Engine.CreatePrefab(typeof(T).Name).AddComponent<T>();
     }

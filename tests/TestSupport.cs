@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Reflection;
 using TORVATIA;
 using UnityEngine;
 using Xunit;
@@ -36,17 +35,17 @@ public static class Game
 
     public static void Set(object target, string field, object value)
     {
-        Field(target.GetType(), field).SetValue(target, value);
+        Program.Set(target, field, value);
     }
 
     public static T Get<T>(object target, string field)
     {
-        return (T)Field(target.GetType(), field).GetValue(target);
+        return (T)Program.Field(target.GetType(), field).GetValue(target);
     }
 
     public static object Static(Type type, string field)
     {
-        return Field(type, field).GetValue(null);
+        return Program.Field(type, field).GetValue(null);
     }
 
     /// <summary>
@@ -62,19 +61,6 @@ public static class Game
 
     public static T Prefab<T>() where T : Component
     {
-        return Engine.CreatePrefab(typeof(T).Name).AddComponent<T>();
-    }
-
-    private static FieldInfo Field(Type type, string name)
-    {
-        for (Type t = type; t != null; t = t.BaseType)
-        {
-            FieldInfo info = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-            if (info != null)
-            {
-                return info;
-            }
-        }
-        throw new ArgumentException(type.Name + " has no field " + name);
+        return Program.Prefab<T>();
     }
 }
