@@ -67,7 +67,8 @@ public class MRGSManager:BaseSDKManager
 		
 		string gameUserId=CoreDataSync.service_GCUserID;
 		// If no Game Center user id exists yet, registration waits for the connect event; the
-		// handler is never removed, so each later successful connect registers again.
+		// handler is never removed, so each later successful connect registers the id when no
+		// stored user has it, and authorizes it.
 		if (!gameUserId.Equals(String.Empty))
 			registerUser(gameUserId);
 		else
