@@ -1,10 +1,11 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace TORVATIA
 {
     /// <summary>
-    /// The constructor's view: the arrow pointing the player to a part button, and the rover's
-    /// centre of mass over the grid.
+    /// The constructor's view: the part buttons the game mode offers, the arrow pointing the
+    /// player to one of them, and the rover's centre of mass over the grid.
     /// </summary>
     public class BuildAreaUIView : MonoBehaviour
     {
@@ -17,10 +18,27 @@ namespace TORVATIA
         public CoreDataShop.PartType ArrowPartType { get; private set; }
 
         /// <summary>
+        /// The part buttons and how many of each part; null when the mode offers none.
+        /// </summary>
+        public Dictionary<CoreDataShop.PartType, int> PartButtons { get; private set; }
+
+        /// <summary>
         /// In grid cells: x is the column, y the row (row 0 on top). Every cell a part covers
         /// weighs the same.
         /// </summary>
         public Vector3 CenterOfMass { get; private set; }
+
+        /// <summary>
+        /// Runs once GameModeManager's Awake and the inspector have set what the mode reads: the
+        /// mode builds RoverDataModel's grid, and each changed slot is handed back to it to save.
+        /// </summary>
+        private void Start()
+        {
+            RoverDataModel model = GameMode.Instance.RoverDataModel.GetComponent<RoverDataModel>();
+            PartButtons = CoreData.gameMode.InitPartBtn();
+            CoreData.gameMode.InitConstructionZone(model.ConstructionZone,
+                slot => CoreData.gameMode.SaveConstructionZone(model.ConstructionZone, slot));
+        }
 
         public void SetArrowToPartButton(CoreDataShop.PartType type)
         {

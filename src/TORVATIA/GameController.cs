@@ -55,22 +55,50 @@ namespace TORVATIA
             }
         }
 
+        /// <summary>
+        /// A controller acts only on the state changes made after it started, so a game scene
+        /// loaded during a run or a restart does not act on that state again.
+        /// </summary>
+        private void Awake()
+        {
+            lastGameState = CoreData.gameState;
+        }
+
         private void OnEnable()
         {
             SplashLevelEnd.OnCheckpointStartLoading += checkpointStartLoading;
+            BtnPause.OnButtonClick += btnPauseClick;
+            BtnMainMenu.OnButtonClick += btnMainMenuClick;
+            BtnReset.OnButtonClick += btnResetClick;
         }
 
         private void OnDisable()
         {
             SplashLevelEnd.OnCheckpointStartLoading -= checkpointStartLoading;
+            BtnPause.OnButtonClick -= btnPauseClick;
+            BtnMainMenu.OnButtonClick -= btnMainMenuClick;
+            BtnReset.OnButtonClick -= btnResetClick;
+            CoreData.gameMode.ChallengeMissionOnDisable();
+        }
+
+        /// <summary>
+        /// The game mode's panel starts once GameModeManager's Awake has set its groups.
+        /// </summary>
+        private void Start()
+        {
+            CoreData.gameMode.OnEnable();
+            CoreData.gameMode.ChallengeMissionOnEnable();
         }
 
         /// <summary>
         /// A run that starts starts the game mode's run; when the run reaches the finish the game
-        /// mode finishes and the finish screen opens; a failure opens the fail screen.
+        /// mode finishes, the finish screen opens and the run's experience is added; a failure
+        /// opens the fail screen; a restart restarts the game mode; the main menu closes the
+        /// level-end screens.
         /// </summary>
         private void Update()
         {
+            CoreData.gameMode.ChallengeMissionUpdate();
             if (CoreData.gameState == lastGameState)
                 return;
             lastGameState = CoreData.gameState;
@@ -79,9 +107,18 @@ namespace TORVATIA
                 case CoreData.GameState.startGame:
                     CoreData.gameMode.StartGame();
                     break;
+                case CoreData.GameState.restart:
+                    CoreData.gameMode.Restart();
+                    break;
+                case CoreData.GameState.mainMenu:
+                    splashFinish.gameObject.SetActive(false);
+                    splashLevelEnd.gameObject.SetActive(false);
+                    break;
                 case CoreData.GameState.finish:
                     CoreData.gameMode.Finish();
+                    // The screen takes the experience it shows before it is added.
                     splashFinish.gameObject.SetActive(true);
+                    CoreData.gameMode.AddExperienceByLevel();
                     break;
                 case CoreData.GameState.fuelEmpty:
                 case CoreData.GameState.pilotDown:
@@ -90,6 +127,22 @@ namespace TORVATIA
                     StartCoroutine("showSplashLevelEnd");
                     break;
             }
+        }
+
+        private void btnPauseClick(object sender)
+        {
+            CoreData.gameMode.Pause();
+        }
+
+        private void btnMainMenuClick(object sender)
+        {
+            CoreData.gameMode.ToMainMenu();
+            CoreData.gameState = CoreData.GameState.mainMenu;
+        }
+
+        private void btnResetClick(object sender)
+        {
+            CoreData.gameState = CoreData.GameState.restart;
         }
 
         /// <summary>

@@ -71,6 +71,12 @@ namespace TORVATIA
 
         public virtual bool CanUseUpgradeMenu { get { return true; } }
 
+        /// <summary>
+        /// The configuration the finish screen took last; its video offer is what the screen
+        /// offers and pays.
+        /// </summary>
+        public LevelEndedConfiguration FinishConfiguration { get; set; }
+
         #region Steps
 
         public virtual void OnEnable()
@@ -201,9 +207,13 @@ namespace TORVATIA
         {
         }
 
+        /// <summary>
+        /// Clears the run and loads the game scene again, so the level loads afresh.
+        /// </summary>
         public virtual void Restart()
         {
             CoreData.CurrentLevel.clearLevel();
+            SceneSwitcher.SwitchToScene(SceneSwitcher.Scene.Game, Instance);
         }
 
         public virtual void Pause()
@@ -287,8 +297,14 @@ namespace TORVATIA
         {
         }
 
+        private bool finishVideoPaysCrystals
+        {
+            get { return FinishConfiguration != null && FinishConfiguration.adCrystals > 0; }
+        }
+
         /// <summary>
-        /// Offers one coins video per run, when a video is ready.
+        /// Offers one video per run, when a video is ready: the crystals of the finish
+        /// configuration's offer, whose text the screen wrote, else the coins bonus.
         /// </summary>
         public virtual bool SplashFinish_WatchAdsBtn(LevelEndedUIElements ui)
         {
@@ -296,19 +312,28 @@ namespace TORVATIA
             {
                 return false;
             }
-            ui.adText.text = CoreData.GetVideoViewBonus() + TextPresets.COINS;
-            ui.adText.Commit();
+            if (!finishVideoPaysCrystals)
+            {
+                ui.adText.text = CoreData.GetVideoViewBonus() + TextPresets.COINS;
+                ui.adText.Commit();
+            }
             return true;
         }
 
         /// <summary>
-        /// Pays the coins of a watched video.
+        /// Pays what the watched video offered: the offer's crystals or the coins bonus.
         /// </summary>
         public virtual void SplashFinish_onAdRewardedVideoResult()
         {
-            int coinsBonus = CoreData.GetVideoViewBonus();
             CoreData.TodayAdViewsCount++;
-            CurrencyManager.AddMoney(coinsBonus, CurrencyType.COINS, CurrencyManager.REASON_OF_CHANGE.rewarded_video_level_end);
+            if (finishVideoPaysCrystals)
+            {
+                CurrencyManager.AddMoney(FinishConfiguration.adCrystals, CurrencyType.CRYSTALS, CurrencyManager.REASON_OF_CHANGE.rewarded_video_level_end);
+            }
+            else
+            {
+                CurrencyManager.AddMoney(CoreData.GetVideoViewBonus(), CurrencyType.COINS, CurrencyManager.REASON_OF_CHANGE.rewarded_video_level_end);
+            }
             CoreData.CurrentLevel.alreadyActiveVideo = true;
         }
 

@@ -162,6 +162,7 @@ namespace TORVATIA.UI
         {
             finishConfigurationWasTaken = true;
             LevelEndedConfiguration config = CoreData.gameMode.SplashLevelEnded_Finish();
+            CoreData.gameMode.FinishConfiguration = config;
             if (config == null)
                 return;
 
