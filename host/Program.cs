@@ -2,14 +2,17 @@
 // fields the inspector would set, registers the level scenes, opens the game scene for the mode
 // and level named on the command line, runs the frame loop and quits.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Amazon;
 using AWSSDK.AWSKinesisFirehose;
+using RC.CarElement;
 using RC.DataItem;
 using TORVATIA;
 using TORVATIA.GumblerGame;
 using TORVATIA.Level;
+using TORVATIA.RoverPart;
 using TORVATIA.SDK;
 using TORVATIA.UI;
 using UnityEngine;
@@ -83,6 +86,7 @@ public static class Program
                 System.Threading.Thread.Sleep((int)(FRAME_TIME * 1000));
             }
             Debug.Log("Host : level " + CoreData.CurrentLevel.levelID + " gravity " + Physics2D.gravity.y + " NTP date " + (NTP.IsOk ? NTP.Instance.DateNow.ToString("O") : "none"));
+            ShowGameScene();
             Engine.SendApplicationQuit();
             Engine.Step();
             foreach (string file in Directory.GetFiles(Engine.PersistentDataPath, "*", SearchOption.AllDirectories))
@@ -105,6 +109,14 @@ public static class Program
     public static void Set(object target, string field, object value)
     {
         Field(target.GetType(), field).SetValue(target, value);
+    }
+
+    /// <summary>
+    /// Reads a field as the inspector shows it, private or not.
+    /// </summary>
+    public static T Get<T>(object target, string field)
+    {
+        return (T)Field(target.GetType(), field).GetValue(target);
     }
 
     /// <summary>
@@ -155,6 +167,7 @@ public static class Program
         Set(ntp, "ntpServer", "127.0.0.1");
         Set(ntp, "ntpPort", ntpPort);
         loader.AddComponent<GlobalTimeCounter>();
+        loader.AddComponent<GameLoaderController>();
         loader.AddComponent<GumblerGameController>();
         loader.SetActive(true);
         UnityEngine.Object.DontDestroyOnLoad(loader);
@@ -187,15 +200,71 @@ public static class Program
         {
             if (screen != null)
             {
+                ShowTexts(screen.transform);
                 Debug.Log("Host : tap on " + screen.name);
-                ((tk2dUIItem)Field(screen.GetType(), "screenItem").GetValue(screen)).SimulateClick();
+                if (!Get<bool>(screen, "buttonIsActive"))
+                {
+                    Debug.LogWarning("Host : " + screen.name + " still plays its intro and takes no click: give a longer --seconds");
+                }
+                Get<tk2dUIItem>(screen, "screenItem").SimulateClick();
             }
         }
     }
 
     /// <summary>
+    /// What the game scene shows at the end: the texts of the mode's panel and the race's
+    /// controls, the level-end screen open, and the rover's grid as "type:rotation" cells.
+    /// </summary>
+    private static void ShowGameScene()
+    {
+        GameModeManager manager = GameMode.Instance;
+        if (manager == null)
+        {
+            return;
+        }
+        ShowTexts(manager.transform);
+        SplashLevelEnded open = UnityEngine.Object.FindObjectOfType<SplashLevelEnded>();
+        Debug.Log("Host : level-end screen open: " + (open == null ? "none" : open.name));
+        List<string> rows = new List<string>();
+        PartSlot[,] grid = manager.RoverDataModel.GetComponent<RoverDataModel>().ConstructionZone;
+        for (int i = 0; i < RoverDataModel.ROWS; i++)
+        {
+            List<string> cells = new List<string>();
+            for (int j = 0; j < RoverDataModel.COLUMNS; j++)
+            {
+                cells.Add(grid[i, j] == null ? "0:0" : (int)grid[i, j].CurrentPartType + ":" + grid[i, j].GetRotatePosition);
+            }
+            rows.Add(string.Join("|", cells));
+        }
+        Debug.Log("Host : rover grid " + string.Join("#", rows));
+    }
+
+    /// <summary>
+    /// Logs each text shown under the object: active, and not empty.
+    /// </summary>
+    private static void ShowTexts(Transform parent)
+    {
+        foreach (Transform child in parent)
+        {
+            if (!child.gameObject.activeInHierarchy)
+            {
+                continue;
+            }
+            tk2dTextMesh mesh = child.GetComponent<tk2dTextMesh>();
+            ShadowTextMesh shadowMesh = child.GetComponent<ShadowTextMesh>();
+            string text = mesh != null ? mesh.text : shadowMesh != null ? shadowMesh.text : string.Empty;
+            if (text.Length > 0)
+            {
+                Debug.Log("Host : " + parent.root.name + " shows " + child.name + " \"" + text + "\"");
+            }
+            ShowTexts(child);
+        }
+    }
+
+    /// <summary>
     /// A level-end screen as the scene holds it: every element it refers to is an object of its
-    /// own under the screen. Inactive until the game controller opens it.
+    /// own under the screen, and the finish screen's hint is where the finish configuration's
+    /// hint is written. Inactive until the game controller opens it.
     /// </summary>
     public static T Screen<T>(SplashLevelEnded.SplashName name) where T : SplashLevelEnded
     {
@@ -207,9 +276,17 @@ public static class Program
         Fill(screen, go.transform);
         Set(screen, "UiElements", ui);
         Set(screen, "splashName", name);
+        if (screen is SplashFinish)
+        {
+            Set(screen, "finishHintMesh", Get<tk2dTextMesh>(screen, "completeHint"));
+        }
         return screen;
     }
 
+    /// <summary>
+    /// Gives each object field the inspector has not set yet an object of its own under the
+    /// parent.
+    /// </summary>
     private static void Fill(object target, Transform parent)
     {
         for (Type type = target.GetType(); type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
@@ -217,7 +294,7 @@ public static class Program
             foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 bool isObject = typeof(Component).IsAssignableFrom(field.FieldType) || field.FieldType == typeof(GameObject);
-                if (!isObject || field.FieldType == typeof(MonoBehaviour))
+                if (!isObject || field.FieldType == typeof(MonoBehaviour) || field.GetValue(target) != null)
                 {
                     continue;
                 }
@@ -232,33 +309,68 @@ public static class Program
     }
 
     /// <summary>
-    /// The game scene (game mode objects, the race's controller with the level-end screens, and
-    /// the level loader) and the level scenes, each with its LevelInitial and LevelConfig.
+    /// The game scene: the game mode objects with the mode's panel (its object groups empty), the
+    /// constructor and its messages, the race's controller with its buttons, a blank prefab of
+    /// each part and the two level-end screens, and the level loader. The time rows the
+    /// tournament fills are the screens' own.
     /// </summary>
-    private static void RegisterScenes()
+    public static GameModeManager GameScene()
     {
-        Engine.RegisterScene(SceneSwitcher.Scene.Game.ToString(), () =>
+        GameObject game = new GameObject("GameModeManager");
+        game.SetActive(false);
+        GameModeManager manager = game.AddComponent<GameModeManager>();
+        Fill(manager, game.transform);
+        manager.RoverDataModel.AddComponent<RoverDataModel>();
+        manager.BuildAreaUIView.AddComponent<BuildAreaUIView>();
+        GameObject[] none = new GameObject[0];
+        object mission = new GameModeManager.ChallengeMissionStruct
         {
-            GameObject game = new GameObject("GameModeManager");
-            game.SetActive(false);
-            GameModeManager manager = game.AddComponent<GameModeManager>();
-            manager.RoverMassIndicator = new GameObject("RoverMassIndicator").AddComponent<UIProgressBar>();
-            manager.ChallengeMission = new GameModeManager.ChallengeMissionStruct();
-            object endLevel = manager.EndLevel;
-            Fill(endLevel, game.transform);
-            manager.EndLevel = (GameModeManager.EndLevelStruct)endLevel;
-            manager.RoverDataModel = new GameObject("RoverDataModel");
-            manager.RoverDataModel.AddComponent<RoverDataModel>();
-            manager.BuildAreaUIView = new GameObject("BuildAreaUIView");
-            manager.BuildAreaUIView.AddComponent<BuildAreaUIView>();
-            GameController controller = game.AddComponent<GameController>();
-            Set(controller, "splashFinish", Screen<SplashFinish>(SplashLevelEnded.SplashName.SplashFinish));
-            Set(controller, "splashLevelEnd", Screen<SplashLevelEnd>(SplashLevelEnded.SplashName.SplashLevelEnd));
-            Set(controller, "rover", new GameObject("Rover").transform);
-            LevelManager levelManager = game.AddComponent<LevelManager>();
-            Set(levelManager, "bgLoader", game.AddComponent<BackgroundLoader>());
-            game.SetActive(true);
-        });
+            ObjectForTurnOff = none, ObjectForSpecialEvent = none, ObjectForTournament = none, ObjectForDaily = none,
+            ObjectForComets = none, ObjectForAsteroids = none, ObjectForGTournamentRover = none, ObjectForGTournamentParts = none,
+        };
+        Fill(mission, game.transform);
+        manager.ChallengeMission = (GameModeManager.ChallengeMissionStruct)mission;
+
+        SplashFinish finish = Screen<SplashFinish>(SplashLevelEnded.SplashName.SplashFinish);
+        SplashLevelEnd fail = Screen<SplashLevelEnd>(SplashLevelEnded.SplashName.SplashLevelEnd);
+        object endLevel = new GameModeManager.EndLevelStruct
+        {
+            FinishNewTimeRecord = Get<tk2dSprite>(finish, "newTimeRecord"),
+            FinishBigTimeFrame = Get<ShadowTextMesh>(finish, "bigTimeFrame"),
+            FinishSmallTimeFrame = Get<ShadowTextMesh>(finish, "smallTimeFrame"),
+            FinishRecordTimeTr = Get<Transform>(finish, "recordTimeTr"),
+            FinishCompleteHint = Get<tk2dTextMesh>(finish, "completeHint"),
+            FailRecordTimeTr = Get<Transform>(fail, "recordTimeTr"),
+        };
+        Fill(endLevel, fail.transform);
+        manager.EndLevel = (GameModeManager.EndLevelStruct)endLevel;
+
+        GameController controller = game.AddComponent<GameController>();
+        Set(controller, "splashFinish", finish);
+        Set(controller, "splashLevelEnd", fail);
+        Set(controller, "rover", new GameObject("Rover").transform);
+        Fill(controller, game.transform);
+        foreach (List<CoreDataShop.PartType> types in GamePartData.AllParts.Values)
+        {
+            foreach (CoreDataShop.PartType type in types)
+            {
+                Part part = Engine.CreatePrefab(type.ToString()).AddComponent<Part>();
+                part.Info.Type = type;
+                controller.partManager.PartPrefabs.Add(part);
+            }
+        }
+        LevelManager levelManager = game.AddComponent<LevelManager>();
+        Set(levelManager, "bgLoader", game.AddComponent<BackgroundLoader>());
+        game.SetActive(true);
+        return manager;
+    }
+
+    /// <summary>
+    /// The game scene and the level scenes, each with its LevelInitial and LevelConfig.
+    /// </summary>
+    public static void RegisterScenes()
+    {
+        Engine.RegisterScene(SceneSwitcher.Scene.Game.ToString(), () => GameScene());
         for (int id = 1; id <= 28; id++)
         {
             RegisterLevelScene("Day_" + id);
