@@ -189,6 +189,28 @@ public class AdMediationTests : IDisposable
     }
 }
 
+public class StartCountTests
+{
+    [Fact]
+    public void EachStartOfTheLoaderCountsAndTheFourthShowsInterstitials()
+    {
+        Game.Fresh();
+        for (int start = 0; start < 4; start++)
+        {
+            Engine.Reset();
+            new GameObject("Loader").AddComponent<GameLoaderController>();
+        }
+        Ads.Loader();
+        Engine.Run(3.1f);
+        Engine.Step(61f);
+
+        MobMediationSDK.ShowInterstitial(Zones.stopADS, "SplashLevelEnd", false);
+
+        Assert.Equal(4, CoreData.MainData.CountOfStartingGame);
+        Assert.Contains("DISPLAYEDINTER", AppLovin.SentEvents);
+    }
+}
+
 public class LevelEndRewardedVideoTests
 {
     [Fact]

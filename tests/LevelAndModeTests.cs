@@ -339,6 +339,24 @@ public class DailyChallengeTests
     }
 }
 
+public class GameScenePanelTests
+{
+    [Fact]
+    public void TheGameSceneStartsTheModesPanel()
+    {
+        Game.Fresh();
+        CoreData.gameMode = CoreData.GameModes.DailyChallenges;
+        CoreDataOptions.EveryplayActive = false;
+        Program.RegisterScenes();
+
+        UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(SceneSwitcher.Scene.Game.ToString());
+        Engine.Run(0.1f);
+
+        Assert.True(CoreDataOptions.EveryplayActive);
+        Assert.Contains("10^cFFFF" + TextPresets.CRYSTALS, GameMode.Instance.ChallengeMission.RewardMesh.text);
+    }
+}
+
 /// <summary>
 /// Job 17: the game mode object groups.
 /// </summary>

@@ -5,12 +5,13 @@ using TORVATIA;
 using TORVATIA.SDK;
 using TORVATIA.UI;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The level-end screens as the scene holds them: every inspector reference an object of its
-/// own under the screen, the game controller that opens them, and the loader's rewarded video
-/// chain (MobMediationSDK, the level-end MobMediationManager, AppLovinSDK, the AppLovin plugin).
+/// The host's game scene, loaded as the game loads it: the level-end screens, the game
+/// controller that opens them, and the loader's rewarded video chain (MobMediationSDK, the
+/// level-end MobMediationManager, AppLovinSDK, the AppLovin plugin).
 /// </summary>
 public static class LevelEndScene
 {
@@ -34,14 +35,12 @@ public static class LevelEndScene
         loader.SetActive(true);
         sdk.Init();
 
-        Finish = Program.Screen<SplashFinish>(SplashLevelEnded.SplashName.SplashFinish);
-        Fail = Program.Screen<SplashLevelEnd>(SplashLevelEnded.SplashName.SplashLevelEnd);
-        Controller = Game.Inactive<GameController>();
-        Game.Set(Controller, "splashFinish", Finish);
-        Game.Set(Controller, "splashLevelEnd", Fail);
-        Game.Set(Controller, "rover", new GameObject("Rover").transform);
-        Controller.gameObject.SetActive(true);
-        Engine.Step();
+        Program.RegisterScenes();
+        SceneManager.LoadSceneAsync(SceneSwitcher.Scene.Game.ToString());
+        Engine.Run(0.1f);
+        Controller = GameController.Instance;
+        Finish = Game.Get<SplashFinish>(Controller, "splashFinish");
+        Fail = Game.Get<SplashLevelEnd>(Controller, "splashLevelEnd");
     }
 
     public static LevelEndedUIElements Ui(SplashLevelEnded screen)
@@ -99,6 +98,9 @@ public class FinishScreenTests
         Assert.True(ui.CoinsTr.gameObject.activeSelf);
         Assert.True(ui.adButton.gameObject.activeSelf);
         Assert.Equal("321", ui.DistanceMesh.text);
+        Assert.Contains(" 10^CFFFFFFFF" + TextPresets.CRYSTALS, LevelEndScene.Part<tk2dTextMesh>(finish, "completeHint").text);
+        Assert.Contains("+2 XP", ui.CoinsMesh.text);
+        Assert.Equal(2, PlayerPrefs.GetInt("Experience"));
 
         finish.gameObject.SetActive(false);
         finish.gameObject.SetActive(true);
@@ -108,25 +110,51 @@ public class FinishScreenTests
 
         LevelEndScene.Click(LevelEndScene.Part<tk2dUIItem>(finish, "screenItem"));
         Assert.Equal(CoreData.GameState.mainMenu, CoreData.gameState);
+        Engine.Step();
+        Assert.False(finish.gameObject.activeSelf);
     }
 
-    [Theory]
-    [InlineData("REWARDAPPROVED", 50)]
-    [InlineData("USERCLOSEDEARLY", 0)]
-    public void AdButtonPaysTheModesBonusOnlyForAWatchedVideoAndHidesAfterAnyResult(string result, int coins)
+    [Fact]
+    public void DevTapRestartsTheLevelOnceWithBothScreensClosed()
     {
         Game.Fresh();
         LevelEndScene.Build(CoreData.GameModes.Dev);
+        CoreData.CurrentLevel.mileage = 70f;
+        CoreData.gameState = CoreData.GameState.finish;
+        Engine.Run(3f);
+
+        LevelEndScene.Click(LevelEndScene.Part<tk2dUIItem>(LevelEndScene.Finish, "screenItem"));
+        Engine.Run(0.5f);
+
+        Assert.Equal(new[] { "Game", "Day_1", "Game", "Day_1" }, Engine.LoadedScenes);
+        Assert.Equal(0f, CoreData.CurrentLevel.mileage);
+        GameController controller = GameController.Instance;
+        Assert.NotSame(LevelEndScene.Controller, controller);
+        Assert.False(LevelEndScene.Part<SplashFinish>(controller, "splashFinish").gameObject.activeSelf);
+        Assert.False(LevelEndScene.Part<SplashLevelEnd>(controller, "splashLevelEnd").gameObject.activeSelf);
+    }
+
+    [Theory]
+    [InlineData("dev", "REWARDAPPROVED", "50 coins", 50, 0)]
+    [InlineData("dev", "USERCLOSEDEARLY", "50 coins", 0, 0)]
+    [InlineData("daily", "REWARDAPPROVED", "+5 crystals", 0, 5)]
+    public void AdButtonPaysTheOfferOnlyForAWatchedVideoAndHidesAfterAnyResult(string mode, string result, string offer, int coins, int videoCrystals)
+    {
+        Game.Fresh();
+        LevelEndScene.Build(mode == "dev" ? CoreData.GameModes.Dev : (GameMode)CoreData.GameModes.DailyChallenges);
         CoreData.gameState = CoreData.GameState.finish;
         Engine.Run(3f);
         LevelEndedUIElements ui = LevelEndScene.Ui(LevelEndScene.Finish);
         Assert.True(ui.adButton.gameObject.activeSelf);
+        Assert.Equal(offer, ui.adText.text);
+        int crystals = CurrencyManager.GetCurrency(CurrencyType.CRYSTALS).BalanceItem;
 
         AppLovin.NextRewardResult = result;
         LevelEndScene.Click(ui.adButton);
 
         Assert.Contains(result, AppLovin.SentEvents);
         Assert.Equal(coins, CurrencyManager.GetCurrency(CurrencyType.COINS).BalanceItem);
+        Assert.Equal(crystals + videoCrystals, CurrencyManager.GetCurrency(CurrencyType.CRYSTALS).BalanceItem);
         Assert.False(ui.adButton.gameObject.activeSelf);
         Assert.False(ui.adText.gameObject.activeSelf);
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using RC.CarElement;
 using TORVATIA;
@@ -9,6 +10,7 @@ using TORVATIA.Level;
 using TORVATIA.SDK;
 using TORVATIA.UI;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using PT = TORVATIA.CoreDataShop.PartType;
 using TT = TORVATIA.GumblerGame.GumblerGameController.GTournamentType;
@@ -41,6 +43,15 @@ internal static class Tournament
         Gumbler.SetMatchSettings(new Dictionary<string, string> { { "tournamenttype", type }, { "rover", rover }, { "userparts", parts } }, replayable, "$2.00");
         GumblerGameController.StartGumblerGame();
         Engine.Run(0.1f);
+    }
+
+    // The host's game scene, loaded as the opened match loads it.
+    public static GameController HostScene()
+    {
+        Program.RegisterScenes();
+        SceneManager.LoadSceneAsync(SceneSwitcher.Scene.Game.ToString());
+        Engine.Run(0.1f);
+        return GameController.Instance;
     }
 
     // Every inspector field set; each object group holds one object named after its field.
@@ -321,6 +332,49 @@ public class TournamentModeTests
         Assert.Equal(message, booble == null ? null : booble.text);
         if (message == "Attach an energy module")
             Assert.Equal(PT.battery_base, manager.BuildAreaUIView.GetComponent<BuildAreaUIView>().ArrowPartType);
+    }
+
+    [Fact]
+    public void RaceButtons_PauseMainMenuAndReset_ReachTheModeAndThePlatform()
+    {
+        Game.Fresh();
+        Tournament.Open("roverpreset", replayable: true);
+        GameController controller = Tournament.HostScene();
+        Tournament.Save("3:3:4:0");
+        mode.TryRunGame();
+        Engine.Run(0.5f);
+
+        LevelEndScene.Click(controller.BtnPause);
+        Assert.True(CC.PreloadedRoverZoneGumblerIsClear);
+        LevelEndScene.Click(controller.BtnMainMenu);
+        Assert.Equal(CoreData.GameState.mainMenu, CoreData.gameState);
+        Assert.Equal(new[] { Gumbler.KindOngoing, Gumbler.KindFinal }, Gumbler.Results.Select(r => r.Key));
+        int gameLoads = Engine.LoadedScenes.Count(name => name == "Game");
+        LevelEndScene.Click(controller.BtnReset);
+        Engine.Run(0.2f);
+
+        Assert.Equal(Gumbler.KindReplay, Gumbler.Results[2].Key);
+        Assert.Equal(gameLoads + 1, Engine.LoadedScenes.Count(name => name == "Game"));
+        Assert.NotSame(controller, GameController.Instance);
+    }
+
+    [Fact]
+    public void HostScene_ConstructorOffersThePartsBuildsTheGridAndSavesChangedSlots()
+    {
+        Game.Fresh();
+        Tournament.Open("partspreset", parts: "{\"3\":2,\"5\":1}");
+        Tournament.HostScene();
+        GameModeManager manager = GameMode.Instance;
+        RoverDataModel model = manager.RoverDataModel.GetComponent<RoverDataModel>();
+
+        Assert.Equal(new Dictionary<PT, int> { { PT.wheel_base, 2 }, { PT.battery_base, 1 } }, manager.BuildAreaUIView.GetComponent<BuildAreaUIView>().PartButtons);
+        Assert.Equal(PT.cabin, model.GetPartSlot(2, 4).CurrentPartType);
+        Assert.Equal(PT.cabin, CC.ConstructionZoneGumbler[2, 4].ObjectType);
+        model.GetPartSlot(3, 4).SetType(PT.wheel_base, PartSlot.Sides.Top, 0f, true);
+        Assert.Equal(PT.wheel_base, CC.ConstructionZoneGumbler[3, 4].ObjectType);
+
+        mode.TryRunGame();
+        Assert.Equal("Attach an energy module", Game.Get<tk2dTextMesh>(manager.ContructorMessageBooble, "textMesh").text);
     }
 
     [Theory]
