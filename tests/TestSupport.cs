@@ -40,7 +40,7 @@ public static class Game
 
     public static T Get<T>(object target, string field)
     {
-        return (T)Program.Field(target.GetType(), field).GetValue(target);
+        return Program.Get<T>(target, field);
     }
 
     public static object Static(Type type, string field)
