@@ -347,10 +347,8 @@ public class GameScenePanelTests
         Game.Fresh();
         CoreData.gameMode = CoreData.GameModes.DailyChallenges;
         CoreDataOptions.EveryplayActive = false;
-        Program.RegisterScenes();
 
-        UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(SceneSwitcher.Scene.Game.ToString());
-        Engine.Run(0.1f);
+        Game.GameScene();
 
         Assert.True(CoreDataOptions.EveryplayActive);
         Assert.Contains("10^cFFFF" + TextPresets.CRYSTALS, GameMode.Instance.ChallengeMission.RewardMesh.text);

@@ -5,7 +5,6 @@ using TORVATIA;
 using TORVATIA.SDK;
 using TORVATIA.UI;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
@@ -35,10 +34,7 @@ public static class LevelEndScene
         loader.SetActive(true);
         sdk.Init();
 
-        Program.RegisterScenes();
-        SceneManager.LoadSceneAsync(SceneSwitcher.Scene.Game.ToString());
-        Engine.Run(0.1f);
-        Controller = GameController.Instance;
+        Controller = Game.GameScene();
         Finish = Game.Get<SplashFinish>(Controller, "splashFinish");
         Fail = Game.Get<SplashLevelEnd>(Controller, "splashLevelEnd");
     }

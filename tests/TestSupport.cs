@@ -59,6 +59,17 @@ public static class Game
         return go.AddComponent<T>();
     }
 
+    /// <summary>
+    /// The host's game scene with its level, loaded as the game loads it; its race controller.
+    /// </summary>
+    public static GameController GameScene()
+    {
+        Program.RegisterScenes();
+        UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(SceneSwitcher.Scene.Game.ToString());
+        Engine.Run(0.1f);
+        return GameController.Instance;
+    }
+
     public static T Prefab<T>() where T : Component
     {
         return Program.Prefab<T>();

@@ -10,7 +10,6 @@ using TORVATIA.Level;
 using TORVATIA.SDK;
 using TORVATIA.UI;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using PT = TORVATIA.CoreDataShop.PartType;
 using TT = TORVATIA.GumblerGame.GumblerGameController.GTournamentType;
@@ -43,15 +42,6 @@ internal static class Tournament
         Gumbler.SetMatchSettings(new Dictionary<string, string> { { "tournamenttype", type }, { "rover", rover }, { "userparts", parts } }, replayable, "$2.00");
         GumblerGameController.StartGumblerGame();
         Engine.Run(0.1f);
-    }
-
-    // The host's game scene, loaded as the opened match loads it.
-    public static GameController HostScene()
-    {
-        Program.RegisterScenes();
-        SceneManager.LoadSceneAsync(SceneSwitcher.Scene.Game.ToString());
-        Engine.Run(0.1f);
-        return GameController.Instance;
     }
 
     // Every inspector field set; each object group holds one object named after its field.
@@ -339,7 +329,7 @@ public class TournamentModeTests
     {
         Game.Fresh();
         Tournament.Open("roverpreset", replayable: true);
-        GameController controller = Tournament.HostScene();
+        GameController controller = Game.GameScene();
         Tournament.Save("3:3:4:0");
         mode.TryRunGame();
         Engine.Run(0.5f);
@@ -363,7 +353,7 @@ public class TournamentModeTests
     {
         Game.Fresh();
         Tournament.Open("partspreset", parts: "{\"3\":2,\"5\":1}");
-        Tournament.HostScene();
+        Game.GameScene();
         GameModeManager manager = GameMode.Instance;
         RoverDataModel model = manager.RoverDataModel.GetComponent<RoverDataModel>();
 
