@@ -349,6 +349,49 @@ public class TournamentModeTests
     }
 
     [Fact]
+    public void ReplayAfterPause_RestoresOnlyTheBuildMadeAfterThePause()
+    {
+        Game.Fresh();
+        Tournament.Open("partspreset", parts: "{\"3\":2,\"5\":1}", replayable: true);
+        GameController controller = Game.GameScene();
+        Place(PT.battery_base, 2, 3);
+        Place(PT.wheel_base, 3, 3);
+        LevelEndScene.Click(controller.BtnPause);
+
+        controller = Game.GameScene();
+        Assert.Equal("cabin@2,4", Build());
+        Place(PT.battery_base, 2, 5);
+        Place(PT.wheel_base, 3, 4);
+        Place(PT.wheel_base, 3, 5);
+        mode.TryRunGame();
+        Engine.Run(0.5f);
+        LevelEndScene.Click(controller.BtnReset);
+        Engine.Run(0.2f);
+
+        Assert.NotSame(controller, GameController.Instance);
+        Assert.Equal("cabin@2,4 battery_base@2,5 wheel_base@3,4 wheel_base@3,5", Build());
+    }
+
+    private static RoverDataModel Model
+    {
+        get { return GameMode.Instance.RoverDataModel.GetComponent<RoverDataModel>(); }
+    }
+
+    // The constructor's placing of a part in the game scene's grid.
+    private static void Place(PT type, int row, int column)
+    {
+        Model.GetPartSlot(row, column).SetType(type, Model.GetPartSideConnectors(type), 0f, true);
+        Model.UsePart(type);
+    }
+
+    // The game scene's grid as "type@row,column" for each placed part.
+    private static string Build()
+    {
+        return string.Join(" ", Model.ConstructionZone.Cast<PartSlot>().Where(slot => slot.CurrentPartType != PT.none)
+            .Select(slot => slot.CurrentPartType + "@" + slot.PosI + "," + slot.PosJ));
+    }
+
+    [Fact]
     public void HostScene_ConstructorOffersThePartsBuildsTheGridAndSavesChangedSlots()
     {
         Game.Fresh();

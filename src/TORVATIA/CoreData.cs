@@ -157,10 +157,22 @@ namespace TORVATIA
             public static PartShortInfo[,] PreloadedRoverZone      = new PartShortInfo[5, 10];
             public static PartShortInfo[,] ConstructionZoneGumbler = new PartShortInfo[5, 10];
 
+            private static bool preloadedRoverZoneGumblerIsClear = true;
+
             /// <summary>
-            /// True while ConstructionZoneGumbler holds no build to restore.
+            /// True while ConstructionZoneGumbler holds no build to restore: setting it to true
+            /// empties that build.
             /// </summary>
-            public static bool PreloadedRoverZoneGumblerIsClear = true;
+            public static bool PreloadedRoverZoneGumblerIsClear
+            {
+                get { return preloadedRoverZoneGumblerIsClear; }
+                set
+                {
+                    preloadedRoverZoneGumblerIsClear = value;
+                    if (value)
+                        ConstructionZoneGumbler = new PartShortInfo[5, 10];
+                }
+            }
         }
 
         /// <summary>
