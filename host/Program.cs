@@ -67,12 +67,17 @@ public static class Program
             // arrive within the run as they would in the game.
             // With --end the player presses go at 20% of the time, the run ends as the race
             // would (finish, fuelEmpty, pilotDown, ...) at 40%, and the player taps the level-end
-            // screen at 90%.
+            // screen at 90%, all only when go started the run.
             for (float time = 0f; time < seconds; time += FRAME_TIME)
             {
                 if (end != null && time < seconds * 0.2f && time + FRAME_TIME >= seconds * 0.2f)
                 {
                     CoreData.gameMode.TryRunGame();
+                    if (CoreData.gameState != CoreData.GameState.startGame)
+                    {
+                        Debug.Log("Host : go was refused, so the run does not start and no end is played");
+                        end = null;
+                    }
                 }
                 if (end != null && time < seconds * 0.4f && time + FRAME_TIME >= seconds * 0.4f)
                 {
@@ -225,6 +230,10 @@ public static class Program
         ShowTexts(manager.transform);
         SplashLevelEnded open = UnityEngine.Object.FindObjectOfType<SplashLevelEnded>();
         Debug.Log("Host : level-end screen open: " + (open == null ? "none" : open.name));
+        foreach (Component message in new Component[] { MessageBox.instance, NoDailyLivesMessage.instance })
+        {
+            Debug.Log("Host : " + message.name + " window " + (Get<GameObject>(message, "window").activeSelf ? "shown" : "hidden"));
+        }
         List<string> rows = new List<string>();
         PartSlot[,] grid = manager.RoverDataModel.GetComponent<RoverDataModel>().ConstructionZone;
         for (int i = 0; i < RoverDataModel.ROWS; i++)
@@ -309,10 +318,26 @@ public static class Program
     }
 
     /// <summary>
+    /// A message object of the scene: active, so that its Awake sets its instance, with its
+    /// window an inactive object under it that holds the rest of its elements.
+    /// </summary>
+    private static void Message<T>(Transform parent) where T : Component
+    {
+        GameObject go = new GameObject(typeof(T).Name);
+        go.transform.SetParent(parent, false);
+        T message = go.AddComponent<T>();
+        GameObject window = new GameObject("window");
+        window.transform.SetParent(go.transform, false);
+        window.SetActive(false);
+        Set(message, "window", window);
+        Fill(message, window.transform);
+    }
+
+    /// <summary>
     /// The game scene: the game mode objects with the mode's panel (its object groups empty), the
-    /// constructor and its messages, the race's controller with its buttons, a blank prefab of
-    /// each part and the two level-end screens, and the level loader. The time rows the
-    /// tournament fills are the screens' own.
+    /// constructor and its messages, the message box and the no-lives message, the race's
+    /// controller with its buttons, a blank prefab of each part and the two level-end screens,
+    /// and the level loader. The time rows the tournament fills are the screens' own.
     /// </summary>
     public static GameModeManager GameScene()
     {
@@ -330,6 +355,8 @@ public static class Program
         };
         Fill(mission, game.transform);
         manager.ChallengeMission = (GameModeManager.ChallengeMissionStruct)mission;
+        Message<MessageBox>(game.transform);
+        Message<NoDailyLivesMessage>(game.transform);
 
         SplashFinish finish = Screen<SplashFinish>(SplashLevelEnded.SplashName.SplashFinish);
         SplashLevelEnd fail = Screen<SplashLevelEnd>(SplashLevelEnded.SplashName.SplashLevelEnd);

@@ -270,11 +270,10 @@ public class DailyChallengeTests
     public void NoAttemptsLeftShowsTheMessageAndDoesNotStart()
     {
         Game.Fresh();
-        NoDailyLivesMessage message = Game.Inactive<NoDailyLivesMessage>();
-        GameObject window = new GameObject("window");
-        window.SetActive(false);
-        Game.Set(message, "window", window);
-        message.gameObject.SetActive(true);
+        CoreData.gameMode = CoreData.GameModes.DailyChallenges;
+        Game.GameScene();
+        GameObject window = Game.Get<GameObject>(NoDailyLivesMessage.instance, "window");
+        Assert.False(window.activeSelf);
         PlayerPrefs.SetInt("DailyChallengeAttempts", 0);
 
         CoreData.GameModes.DailyChallenges.TryRunGame();

@@ -193,29 +193,28 @@ public class FailScreenTests
     }
 
     [Theory]
-    [InlineData(150, true)]
-    [InlineData(99, false)]
-    public void CheckpointForCoinsRestartsWithEnoughCoinsElseShowsTheMissingPrice(int balance, bool restarts)
+    [InlineData(0, true)]
+    [InlineData(1, false)]
+    public void CheckpointForCoinsRestartsWithEnoughCoinsElseShowsTheMissingPrice(int triesBefore, bool restarts)
     {
         Game.Fresh();
         LevelEndScene.Build(CoreData.GameModes.Dev);
-        MessageBox box = Game.Inactive<MessageBox>();
-        box.gameObject.SetActive(true);
-        box.gameObject.SetActive(false);
-        CurrencyManager.GetCurrency(CurrencyType.COINS).BalanceItem = balance;
+        GameObject box = Game.Get<GameObject>(MessageBox.instance, "window");
+        CurrencyManager.GetCurrency(CurrencyType.COINS).BalanceItem = 150;
         CheckPoint checkPoint = LevelEndScene.TakenCheckpoint();
+        checkPoint.countOfTry = triesBefore;
         CoreData.CurrentLevel.energy = 0f;
         CoreData.CurrentLevel.mileage = 90f;
         CoreData.gameState = CoreData.GameState.pilotDown;
         Engine.Run(3f);
         SplashLevelEnd fail = LevelEndScene.Fail;
         Assert.True(LevelEndScene.Part<Transform>(fail, "checkPointContainer").gameObject.activeSelf);
-        Assert.Equal("100" + TextPresets.COINS, LevelEndScene.Part<tk2dTextMesh>(fail, "checkPointBtnCoinsTextmesh").text);
+        Assert.Equal(100 * (triesBefore + 1) + TextPresets.COINS, LevelEndScene.Part<tk2dTextMesh>(fail, "checkPointBtnCoinsTextmesh").text);
 
         LevelEndScene.Click(LevelEndScene.Part<SimpleBtn>(fail, "checkPointBtnCoins"));
 
         Assert.Equal(!restarts, fail.gameObject.activeSelf);
-        Assert.Equal(!restarts, box.gameObject.activeSelf);
+        Assert.Equal(!restarts, box.activeSelf);
         if (restarts)
         {
             Assert.Equal(CoreData.GameState.restartFromCheckpoint, CoreData.gameState);
@@ -227,7 +226,8 @@ public class FailScreenTests
         }
         else
         {
-            Assert.Equal(100, box.ShownItem.Money);
+            Assert.Equal("200" + TextPresets.COINS, Game.Get<tk2dTextMesh>(MessageBox.instance, "messageMesh").text);
+            Assert.Equal(150, CurrencyManager.GetCurrency(CurrencyType.COINS).BalanceItem);
             Assert.Equal(CoreData.GameState.pilotDown, CoreData.gameState);
         }
     }
