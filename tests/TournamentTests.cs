@@ -449,28 +449,33 @@ public class TournamentModeTests
     }
 
     [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void Restart_ReportsAndReplaysOnlyAReplayableMatch(bool replayable)
+    [InlineData(true, true)]
+    [InlineData(false, true)]
+    [InlineData(true, false)]
+    public void Restart_ReportsAndReplaysOnlyAReplayableMatch(bool replayable, bool started)
     {
         Game.Fresh();
         Tournament.Open("roverpreset", replayable: replayable);
         Tournament.Scene();
         GumblerTournamentData first = GumblerGameController.tournamentData;
-        mode.StartGame();
-        Engine.Run(0.5f);
+        if (started)
+        {
+            mode.StartGame();
+            Engine.Run(0.5f);
+        }
         Level.mileage = 40f;
 
         mode.Restart();
         Engine.Run(0.1f);
 
-        Assert.Equal(replayable ? 2 : 1, Gumbler.Results.Count);
+        Assert.Equal((replayable ? 1 : 0) + (started ? 1 : 0), Gumbler.Results.Count);
         Assert.Equal(replayable ? 0f : 40f, Level.mileage);
         Assert.Equal(replayable, first != GumblerGameController.tournamentData);
         if (!replayable)
             return;
-        Assert.Equal(Gumbler.KindReplay, Gumbler.Results[1].Key);
-        Assert.Equal("40000", Gumbler.Results[1].Value["scoreValue"]);
+        Assert.Equal(Gumbler.KindReplay, Gumbler.Results.Last().Key);
+        Assert.Equal("40000", Gumbler.Results.Last().Value["scoreValue"]);
+        Assert.Equal(started, Gumbler.Results.Last().Value["timeValue"] != "0");
         Assert.False(CC.PreloadedRoverZoneGumblerIsClear);
     }
 

@@ -457,9 +457,9 @@ namespace TORVATIA
                     GlobalTimeCounter.DeleteRealStopwatch("LevelStopwatch");
                 }
 
-                // Needs at least one recorded time point; the branch above adds one while the run
-                // is still being timed.
-                double lastTimePoint = CoreData.CurrentLevel.RealTimePoint[CoreData.CurrentLevel.RealTimePoint.Count - 1];
+                // With no recorded time point (no run started since the last clearLevel) the time
+                // reported is 0.
+                double lastTimePoint = CoreData.CurrentLevel.RealTimePoint.Count > 0 ? CoreData.CurrentLevel.RealTimePoint[CoreData.CurrentLevel.RealTimePoint.Count - 1] : 0;
 
                 Dictionary<string, string> rezults = new Dictionary<string, string>();
 
