@@ -10,7 +10,7 @@ using Xunit;
 /// <summary>
 /// The host's game scene, loaded as the game loads it: the level-end screens, the game
 /// controller that opens them, and the loader's rewarded video chain (MobMediationSDK, the
-/// level-end MobMediationManager, AppLovinSDK, the AppLovin plugin).
+/// level-end MobMediationManager, AppLovinSDK, the AppLovin plugin) with its GlobalTimeCounter.
 /// </summary>
 public static class LevelEndScene
 {
@@ -31,7 +31,9 @@ public static class LevelEndScene
         Game.Set(levelEnd, "applovinSDK", appLovinSDK);
         MobMediationSDK sdk = loader.AddComponent<MobMediationSDK>();
         Game.Set(sdk, "levelEndMediationManager", levelEnd);
+        loader.AddComponent<GlobalTimeCounter>();
         loader.SetActive(true);
+        UnityEngine.Object.DontDestroyOnLoad(loader);
         sdk.Init();
 
         Controller = Game.GameScene();
@@ -250,6 +252,37 @@ public class FailScreenTests
         Assert.Equal(restarts ? 40f : 0f, CoreData.CurrentLevel.energy);
         Assert.Equal(restarts ? CoreData.GameState.restartFromCheckpoint : CoreData.GameState.fuelEmpty, CoreData.gameState);
         Assert.Equal(0, CoreData.CurrentLevel.countOfRefuel);
+    }
+
+    [Theory]
+    [InlineData("no video")]
+    [InlineData("USERCLOSEDEARLY")]
+    public void CheckpointVideoNotWatchedLeavesTheNextFuelVideoARefuel(string checkpointVideo)
+    {
+        Game.Fresh();
+        AppLovin.NoFill = checkpointVideo == "no video";
+        LevelEndScene.Build(CoreData.GameModes.Dev);
+        LevelEndScene.TakenCheckpoint();
+        CurrencyManager.GetCurrency(CurrencyType.COINS).BalanceItem = 150;
+        CoreData.CurrentLevel.energyRealLimit = 80f;
+        CoreData.gameState = CoreData.GameState.fuelEmpty;
+        Engine.Run(3f);
+
+        AppLovin.NextRewardResult = AppLovin.NoFill ? AppLovin.DefaultRewardResult : checkpointVideo;
+        LevelEndScene.Click(LevelEndScene.Part<SimpleBtn>(LevelEndScene.Fail, "checkPointBtnVideo"));
+        // Back from the background a video loads; the checkpoint is bought and the tank runs dry again.
+        AppLovin.NoFill = false;
+        Engine.SendApplicationPause(true);
+        Engine.SendApplicationPause(false);
+        LevelEndScene.Click(LevelEndScene.Part<SimpleBtn>(LevelEndScene.Fail, "checkPointBtnCoins"));
+        Engine.Step();
+        CoreData.gameState = CoreData.GameState.fuelEmpty;
+        Engine.Run(3f);
+        LevelEndScene.Click(LevelEndScene.Ui(LevelEndScene.Fail).adButton);
+
+        Assert.Equal(CoreData.GameState.returnToGame, CoreData.gameState);
+        Assert.Equal(80f, CoreData.CurrentLevel.energy);
+        Assert.Equal(1, CoreData.CurrentLevel.countOfRefuel);
     }
 
     [Theory]

@@ -236,11 +236,10 @@ namespace TORVATIA.UI {
 			// Both checkpoint buttons do nothing unless a checkpoint was taken and someone listens
 			// for the restart. ResetAllParams calls that event without a null check.
 			if (CheckPoint.LastTakenCheckpoint != null && OnCheckpointStartLoading != null) {
-				// The flag is set before the availability check. If no video is available it stays
-				// set, and the next successful video is treated as a checkpoint restart.
-				showAdForCheckpointWasClicked = true;
-
+				// The flag is set only when a video is shown, so a tap with no video available leaves
+				// the next fuel or coin video as it is.
 				if (MobMediationSDK.IsRewardedVideoAvalible()) {
+					showAdForCheckpointWasClicked = true;
 					if (SplashDevMenu.isLogDebugInfo)
 						Debug.Log("SplashLevelEnd.checkPointButtonClick : ShowAd zoneIDcheckpoint");
 
@@ -277,6 +276,8 @@ namespace TORVATIA.UI {
 			if (success) {
 				completeAction(success);
 			} else {
+				// A failed checkpoint video does not make the next video a checkpoint restart.
+				showAdForCheckpointWasClicked = false;
 				if (SplashDevMenu.isLogDebugInfo)
 					Debug.Log("SplashLevelEnd.onAdRewardedVideoResult : RewardedVideo failed");
 			}
