@@ -226,14 +226,14 @@ public class NTP : MonoBehaviour
     }
 
     /// <summary>
-    /// Time.deltaTime follows Time.timeScale, so DateNow drifts from real time while the game is
+    /// Time.unscaledDeltaTime ignores Time.timeScale, so DateNow keeps real time while the game is
     /// slowed or paused.
     /// </summary>
     void Update()
     {
         if (IsSuccess)
         {
-            TimeAfterSuccessRequest += Time.deltaTime;
+            TimeAfterSuccessRequest += Time.unscaledDeltaTime;
         }
     }
     
@@ -364,7 +364,18 @@ class ThreadOperationWithRetry<T>
                 while (true)
                 {
                     var stopwatch = Stopwatch.StartNew();
-                    var result = func();
+                    OperationResult result;
+                    // An exception thrown by func, such as a lookup with no addresses, is a failed
+                    // attempt, so isDone is still set once the retries run out.
+                    try
+                    {
+                        result = func();
+                    }
+                    catch (Exception ex)
+                    {
+                        UnityEngine.Debug.LogWarning("NTP.ThreadOperationWithRetry : thread func exception: " + ex);
+                        result = new OperationResult { IsSuccess = false };
+                    }
                     stopwatch.Stop();
 					if (SplashDevMenu.isLogDebugInfo)
 					{

@@ -263,6 +263,20 @@ public class NTPTests
             Assert.False(ntp.IsDateValid);
         }
     }
+
+    [Fact]
+    public void ALookupThatThrowsEndsTheRequestAsAFailure()
+    {
+        Game.Fresh();
+        NTP ntp = StartNtp(123);
+        Game.Set(ntp, "ntpServer", "0.0.0.0");
+
+        NTP.RequestDate();
+        Services.WaitFor(() => Game.Get<object>(ntp, "operation") == null);
+
+        Assert.False(NTP.IsOk);
+        Assert.False(ntp.IsDateValid);
+    }
 }
 
 public class FirehoseTests
