@@ -1101,6 +1101,8 @@ public class CoreDataConfigManager
         else
         {
             ConfigWasLoaded = false;
+            // The session is not counted as loaded, so a later LoadParametrs tries again.
+            currentSessionCounter = 0;
             LoadingConfigWasComplete.Invoke(confisWasLoaded);
             Debug.LogWarning("CoreDataConfigManager.wwwResponseCallBack : Loader: Error when downloading config " + www.error);
         }
@@ -1111,6 +1113,7 @@ public class CoreDataConfigManager
         post.WWWResponse -= wwwResponseCallback;
         post.WWWResponseWithError -= wwwResponseErrorCallback;
         ConfigWasLoaded = false;
+        currentSessionCounter = 0;
         LoadingConfigWasComplete.Invoke(false);
         Debug.LogWarning("CoreDataConfigManager.wwwResponseErrorCallback : Error when downloading config; " + www.error);
     }
@@ -1206,7 +1209,7 @@ public class CoreDataConfigManager
         else
         {
             RC.CoreDataShop.AllParts[partType].Prices = priceList;
-            var sortedPricesList = priceList;
+            var sortedPricesList = new List<int>(priceList);
             sortedPricesList.Sort();
             var firstNotNullPrice = System.Linq.Enumerable.FirstOrDefault(sortedPricesList, price => price > 0);
             RC.CoreDataShop.AllParts[partType].FirstNotNullPrice = firstNotNullPrice;

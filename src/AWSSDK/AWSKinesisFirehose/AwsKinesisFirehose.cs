@@ -460,8 +460,8 @@ namespace AWSSDK.AWSKinesisFirehose
                             Record record = request.Records[i];
                             PutRecordBatchResponseEntry putRecordBatchResponseEntry = result.RequestResponses[i];
 
-                            // An empty RecordId marks the entry as failed.
-                            if (!putRecordBatchResponseEntry.RecordId.Equals(string.Empty))
+                            // A missing or empty RecordId marks the entry as failed.
+                            if (!string.IsNullOrEmpty(putRecordBatchResponseEntry.RecordId))
                             {
                                 successfulRecords.Add(record);
                             }

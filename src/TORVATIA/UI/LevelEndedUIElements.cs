@@ -54,8 +54,8 @@ namespace TORVATIA.UI
             yield return new WaitForSeconds(0.2f);
             adText.gameObject.SetActive(true);
             adText.DOColor(ColorPresets.TRANSPARENT, 0.2f).From();
-            // The default of -1 leaves the icon hidden; only a positive sprite id shows it.
-            if (adIconSpriteId > 0)
+            // The default of -1 leaves the icon hidden; any sprite id from 0 shows it.
+            if (adIconSpriteId >= 0)
             {
                 adIcon.gameObject.SetActive(true);
                 adIcon.SetSprite(adIconSpriteId);
