@@ -31,7 +31,7 @@ namespace TORVATIA.SDK
         public static AdRewardedSuccess OnAdRewardedSuccess;
 
         /// <summary>
-        /// Raised by the AppLovin-only manager (MobMediationManager.2.cs) for the calls without a
+        /// Raised by the AppLovin-only manager (MobMediationManager.cs) for the calls without a
         /// zone; the invoke sites check them for null.
         /// </summary>
         public static AdRewardedVideoResult OnAdRewardedVideoResult;
