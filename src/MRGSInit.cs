@@ -44,9 +44,7 @@ public class MRGSManager:BaseSDKManager
 		if (instanceCache == null)
 		{
 
-			MRGSManager newManager = UnityEngine.Object.Instantiate(manager);
-
-			instanceCache = newManager;
+			instanceCache = UnityEngine.Object.Instantiate(manager);
 
 			Instance.InitMRGS();
 		}

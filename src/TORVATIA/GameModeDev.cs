@@ -87,11 +87,9 @@ namespace TORVATIA
 
         public override AsyncOperation LoadLevel()
         {
-            AsyncOperation async;
             // The scene is loaded additively, so scenes already loaded stay. The caller tracks
             // completion through the returned operation.
-            async = SceneManager.LoadSceneAsync("Day_" + ChallengeId, LoadSceneMode.Additive);
-            return async;
+            return SceneManager.LoadSceneAsync("Day_" + ChallengeId, LoadSceneMode.Additive);
         }
 
         public override void ChallengeMissionOnDisable()

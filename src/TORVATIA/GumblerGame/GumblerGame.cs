@@ -188,7 +188,7 @@ namespace TORVATIA.GumblerGame
             string userName = GameCenterSDK.GetUserName ();
             if (!userName.Equals (string.Empty))
             {
-                userInformation.setUserName (GameCenterSDK.GetUserName ());
+                userInformation.setUserName (userName);
             }
             GumblerSDK.StartOrInstallGumbler (userInformation, GumblerSettings);
         }

@@ -22,7 +22,7 @@ namespace TORVATIA.SDK
 		{
 			// True only after Init has cloned the prefab and InitAppLovin has run to its last
 			// line.
-			get { return (Instance != null && Instance.InitWasSuccess) ? true : false; }
+			get { return Instance != null && Instance.InitWasSuccess; }
 		}
 
 		#endregion

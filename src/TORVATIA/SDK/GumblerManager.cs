@@ -22,7 +22,7 @@ namespace TORVATIA.SDK
 
 		public static bool WasInit
 		{
-			get { return (Instance != null && Instance.InitWasSuccess) ? true : false; }
+			get { return Instance != null && Instance.InitWasSuccess; }
 		}
 
 		#endregion
@@ -34,7 +34,7 @@ namespace TORVATIA.SDK
 		}
 
 		#endregion
-		#region Methods-
+		#region Methods
 
 		/// <summary>
 		/// Only the first call clones the prefab. Later calls are ignored.
@@ -71,8 +71,7 @@ namespace TORVATIA.SDK
 
 		public bool IsGumblerEnabled()
 		{
-			bool ret = Gumbler.isGumblerEnabled();
-			return ret;
+			return Gumbler.isGumblerEnabled();
 		}
 
 		/// <summary>
@@ -86,14 +85,12 @@ namespace TORVATIA.SDK
 
 		public bool IsGumblerGame()
 		{
-			bool ret = Gumbler.isGumblerGame();
-			return ret;
+			return Gumbler.isGumblerGame();
 		}
 
 		public GumblerMatch GetMatch()
 		{
-			GumblerMatch match = Gumbler.getMatch();
-			return match;
+			return Gumbler.getMatch();
 		}
 
 		public void ReportMatchResult(long scoreValue, string scoreString)
@@ -128,16 +125,14 @@ namespace TORVATIA.SDK
 		/// </summary>
 		public bool HasOldMatchResult()
 		{
-			bool ret = Gumbler.hasOldMatchResult();
-			return ret;
+			return Gumbler.hasOldMatchResult();
 		}
 
 		public GumblerMatchResult GetOldMatchResult()
 		{
 			// Built from null when nothing is pending, the same as GumblerSDK returns before
 			// initialisation.
-			GumblerMatchResult result = Gumbler.getOldMatchResult();
-			return result;
+			return Gumbler.getOldMatchResult();
 		}
 
 		public void ReportOldMatchResult()

@@ -88,8 +88,7 @@ namespace TORVATIA.SDK
 			{
 				return GumblerManager.Instance.GetMatch();
 			}
-			GumblerMatch match = new GumblerMatch();
-			return match;
+			return new GumblerMatch();
 		}
 
 
@@ -149,9 +148,7 @@ namespace TORVATIA.SDK
 				return GumblerManager.Instance.GetOldMatchResult();
 			}
 			// Before initialisation this returns a result built from null rather than null itself.
-			GumblerMatchResult result = null;
-			result = new GumblerMatchResult(null);
-			return result;
+			return new GumblerMatchResult(null);
 		}
 
 		public static void ReportOldMatchResult()

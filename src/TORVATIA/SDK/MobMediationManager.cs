@@ -37,9 +37,8 @@ namespace TORVATIA.SDK
         {
             if (instanceCache == null)
             {
-                MobMediationManager temp = Instantiate(mobMediationManager);
                 // Must be assigned before InitMediation, which is called through Instance.
-                instanceCache = temp;
+                instanceCache = Instantiate(mobMediationManager);
                 Instance.InitMediation();
             }
         }

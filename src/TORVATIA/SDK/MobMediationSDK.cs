@@ -229,8 +229,7 @@ namespace TORVATIA.SDK.AdNetwork
         {
             if (instanceCache == null)
             {
-                var newGameObject = GameObject.Instantiate(mobMediationManager);
-                instanceCache = newGameObject;
+                instanceCache = GameObject.Instantiate(mobMediationManager);
                 Instance.StartInitMediationCoroutine();
             }
         }

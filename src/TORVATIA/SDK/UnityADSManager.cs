@@ -31,8 +31,7 @@ namespace TORVATIA.SDK
 		{
 			if (null == instanceCache)
 			{
-				UnityADSManager newInstance = GameObject.Instantiate(adsManager);
-				instanceCache = newInstance;
+				instanceCache = GameObject.Instantiate(adsManager);
 
 				Instance.InitUnityADS();
 			}

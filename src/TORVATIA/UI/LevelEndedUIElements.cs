@@ -59,7 +59,7 @@ namespace TORVATIA.UI
             {
                 adIcon.gameObject.SetActive(true);
                 adIcon.SetSprite(adIconSpriteId);
-                ((tk2dBaseSprite)adIcon).DOColor(ColorPresets.TRANSPARENT, 0.2f).From();
+                adIcon.DOColor(ColorPresets.TRANSPARENT, 0.2f).From();
             }
         }
     }
