@@ -186,11 +186,11 @@ public class NTP : MonoBehaviour
         // Timestamps are big-endian, so byte 40 is the most significant.
         uint intpart = (uint)(receivedData[40] << 24 | receivedData[41] << 16 | receivedData[42] << 8 | receivedData[43]); //Integer part of transmit timestamp  
         uint fractpart = (uint)(receivedData[44] << 24 | receivedData[45] << 16 | receivedData[46] << 8 | receivedData[47]); // Fractional part of transmit timestamp  
-        double milliseconds = (fractpart / 4294967296d); // Each tick is 1/(2^32) of a second  
+        double fractionOfSecond = (fractpart / 4294967296d); // Each tick is 1/(2^32) of a second  
         
         DateTime dateTime = new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc); // epoch  
         // Example: intpart 0 and fractpart 2^31 give 1900-01-01 00:00:00.5 UTC.
-        dateTime = dateTime.AddSeconds(intpart + milliseconds);
+        dateTime = dateTime.AddSeconds(intpart + fractionOfSecond);
 
         // sanity check
         DateTime now = DateTime.UtcNow;

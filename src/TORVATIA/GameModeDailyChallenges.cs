@@ -94,12 +94,12 @@ using UnityEngine;
             // showed.
             base.ChallengeMissionOnEnable();
             GameModeManager.ChallengeMissionStruct ChallengeMission = GameMode.Instance.ChallengeMission;
-            string DailyRevardMesh = "^CFFE702FF" + TextPresets.Get(TextPresets.REWARD) + " " +
+            string dailyRewardText = "^CFFE702FF" + TextPresets.Get(TextPresets.REWARD) + " " +
                                      ChallengeData.REWARD_DAILY_CHALLENGE_CRYSTALS + "^cFFFF" + TextPresets.CRYSTALS + "  ^CFFE702FF" +
                                      ChallengeData.REWARD_DAILY_CHALLENGE_SPIN + "^cFFFF"        + TextPresets.SPIN;
             ChallengeMission.RewardMesh.gameObject.SetActive(true);
             ChallengeMission.DayMesh.setText(string.Empty);
-            ChallengeMission.RewardMesh.setText(DailyRevardMesh);
+            ChallengeMission.RewardMesh.setText(dailyRewardText);
         }
 
         public override void TryRunGame()

@@ -69,8 +69,8 @@ namespace TORVATIA
         {
             // The scene is picked by subtracting 7000 from the level ID, e.g. level 7003 loads
             // "GTournament_3" additively.
-            int nom = CoreData.CurrentLevel.levelID - 7000;
-            return SceneManager.LoadSceneAsync("GTournament_" + nom, LoadSceneMode.Additive);
+            int sceneNumber = CoreData.CurrentLevel.levelID - 7000;
+            return SceneManager.LoadSceneAsync("GTournament_" + sceneNumber, LoadSceneMode.Additive);
         }
 
         public override int GetPartLevel(CoreDataShop.PartType partType)

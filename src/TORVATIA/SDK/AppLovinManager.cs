@@ -266,7 +266,7 @@ namespace TORVATIA.SDK
 				// Time scale is restored before listeners are told the ad is over. A video
 				// interstitial also raises OnAdFinished from OnVideoFinished, so listeners may be
 				// called twice for one ad.
-				reFreezeGame();
+				unfreezeGame();
 				if(AppLovinSDK.OnAdFinished != null) AppLovinSDK.OnAdFinished();
 				RaiseAdVideoFinished();
 				adOnScreen = MobMediationSDK.AdType.none;
@@ -283,7 +283,7 @@ namespace TORVATIA.SDK
 				if(SplashDevMenu.isLogDebugInfo) Debug.Log ("AppLovinManager.AppLovin : A rewarded video was closed or hidden from view. This would be triggered after the landing screen is closed.");
 				// Only time scale is restored here. For rewarded video, OnAdFinished comes from
 				// VIDEOSTOPPED.
-				reFreezeGame();
+				unfreezeGame();
 				adOnScreen = MobMediationSDK.AdType.none;
 				if(!hasPreloadedRewardedAd()) {
 					AppLovin.LoadRewardedInterstitial();
@@ -341,7 +341,7 @@ namespace TORVATIA.SDK
 
 		/// <summary>
 		/// Pauses audio, sets the game time scale to 0 and sets the ad lock. The lock and scale
-		/// stay set until reFreezeGame runs on a hide event.
+		/// stay set until unfreezeGame runs on a hide event.
 		/// </summary>
 		void OnVideoStarted()
 		{
@@ -355,7 +355,7 @@ namespace TORVATIA.SDK
 		
 		/// <summary>
 		/// Audio resumes here, but time scale stays at 0 and the lock stays set until HIDDENINTER
-		/// or HIDDENREWARDED calls reFreezeGame.
+		/// or HIDDENREWARDED calls unfreezeGame.
 		/// </summary>
 		void OnVideoFinished()
 		{
@@ -368,9 +368,9 @@ namespace TORVATIA.SDK
 		/// <summary>
 		/// Clears the ad lock first, then sets the time scale back to 1.
 		/// </summary>
-		private void reFreezeGame()
+		private void unfreezeGame()
 		{
-			if(SplashDevMenu.isLogDebugInfo) Debug.Log("AppLovinManager.reFreezeGame ");
+			if(SplashDevMenu.isLogDebugInfo) Debug.Log("AppLovinManager.unfreezeGame ");
 			CoreDataOptions.LockTimeScaleByAD = false;
 			CoreDataOptions.GameTimeScale = 1.0f;
 		}

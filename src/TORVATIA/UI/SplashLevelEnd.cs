@@ -342,13 +342,13 @@ namespace TORVATIA.UI {
 			CoreData.CurrentLevel.progress = CheckPoint.LastTakenCheckpoint.checkpointSettings.progress;
 			CoreData.CurrentLevel.totalDistanceTravelled = CheckPoint.LastTakenCheckpoint.checkpointSettings.totalDistanceTravelled;
 			
-			List<double> temp = new List<double>();
+			List<double> timePointsBeforeCheckpoint = new List<double>();
 			// Keeps only the time points recorded before the checkpoint. This needs
 			// lastTimePointIndex to be no larger than RealTimePoint.Count, or indexing throws.
 			for (int index = 0; index < CheckPoint.LastTakenCheckpoint.checkpointSettings.lastTimePointIndex; index++) {
-				temp.Add(CoreData.CurrentLevel.RealTimePoint[index]);
+				timePointsBeforeCheckpoint.Add(CoreData.CurrentLevel.RealTimePoint[index]);
 			}
-			CoreData.CurrentLevel.RealTimePoint = temp;
+			CoreData.CurrentLevel.RealTimePoint = timePointsBeforeCheckpoint;
 
 			// A copy of the saved counts is made, so later changes to active parts leave the
 			// checkpoint snapshot unchanged.
