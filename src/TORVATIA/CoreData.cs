@@ -154,8 +154,8 @@ namespace TORVATIA
                 }
             }
 
-            public static PartShortInfo[,] PreloadedRoverZone      = new PartShortInfo[5, 10];
-            public static PartShortInfo[,] ConstructionZoneGumbler = new PartShortInfo[5, 10];
+            public static PartShortInfo[,] PreloadedRoverZone      = new PartShortInfo[RoverDataModel.ROWS, RoverDataModel.COLUMNS];
+            public static PartShortInfo[,] ConstructionZoneGumbler = new PartShortInfo[RoverDataModel.ROWS, RoverDataModel.COLUMNS];
 
             private static bool preloadedRoverZoneGumblerIsClear = true;
 
@@ -170,7 +170,7 @@ namespace TORVATIA
                 {
                     preloadedRoverZoneGumblerIsClear = value;
                     if (value)
-                        ConstructionZoneGumbler = new PartShortInfo[5, 10];
+                        ConstructionZoneGumbler = new PartShortInfo[RoverDataModel.ROWS, RoverDataModel.COLUMNS];
                 }
             }
         }

@@ -29,10 +29,10 @@ namespace TORVATIA
             }
 
             string[] rows = rover.Split('#');
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < RoverDataModel.ROWS; i++)
             {
                 string[] items = rows[i].Split('|');
-                for (int j = 0; j < 10; j++)
+                for (int j = 0; j < RoverDataModel.COLUMNS; j++)
                 {
                     string[] cell = items[j].Split(':');
                     CoreDataShop.PartType type = (CoreDataShop.PartType)Convert.ToInt32(cell[0]);

@@ -137,9 +137,9 @@ namespace TORVATIA
             {
                 return;
             }
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < RoverDataModel.ROWS; i++)
             {
-                for (int j = 0; j < 10; j++)
+                for (int j = 0; j < RoverDataModel.COLUMNS; j++)
                 {
                     PartSlot partSlot = constructionZoneGM[i, j];
                     CoreData.CarConstructor.PreloadedRoverZone[i, j] = partSlot == null
@@ -166,9 +166,9 @@ namespace TORVATIA
         protected void initConstructionZoneByRoverZone(RoverDataModel model, BuildAreaUIView buildAreaUIView,
             PartSlot[,] constructionZoneGM, Action<PartSlot> slotWasUpdated)
         {
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < RoverDataModel.ROWS; i++)
             {
-                for (int j = 0; j < 10; j++)
+                for (int j = 0; j < RoverDataModel.COLUMNS; j++)
                 {
                     CoreData.CarConstructor.PartShortInfo info = CoreData.CarConstructor.PreloadedRoverZone[i, j];
                     if (info != null && info.ObjectType == CoreDataShop.PartType.cabin)

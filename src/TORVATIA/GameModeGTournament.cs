@@ -160,10 +160,10 @@ namespace TORVATIA
             {
                 List<string> rows = GumblerGameController.tournamentData.RoverConstruction.Split('#').ToList();
 
-                for (var i = 0; i < 5; i++)
+                for (var i = 0; i < RoverDataModel.ROWS; i++)
                 {
                     string[] items = rows[i].Split('|');
-                    for (var j = 0; j < 10; j++)
+                    for (var j = 0; j < RoverDataModel.COLUMNS; j++)
                     {
                         CoreDataShop.PartType type = (CoreDataShop.PartType)Convert.ToInt32(items[j].Split(':')[0]);
                         float rotatePosition = (float)Convert.ToDouble(items[j].Split(':')[1]);
@@ -209,9 +209,9 @@ namespace TORVATIA
         /// </summary>
         private void InitChildPartSlots(PartSlot[,] constructionZoneGM)
         {
-            for (var i = 0; i < 5; i++)
+            for (var i = 0; i < RoverDataModel.ROWS; i++)
             {
-                for (var j = 0; j < 10; j++)
+                for (var j = 0; j < RoverDataModel.COLUMNS; j++)
                 {
                     if (constructionZoneGM[i, j] == null)
                         continue;
@@ -237,9 +237,9 @@ namespace TORVATIA
             PartSlot[,] constructionZoneGM,
             Action<PartSlot> slotWasUpdated)
         {
-            for (var i = 0; i < 5; i++)
+            for (var i = 0; i < RoverDataModel.ROWS; i++)
             {
-                for (var j = 0; j < 10; j++)
+                for (var j = 0; j < RoverDataModel.COLUMNS; j++)
                 {
                     PartSlot partSlot = new PartSlot(i, j);
                     partSlot.WasUpdated += slotWasUpdated;
@@ -395,9 +395,9 @@ namespace TORVATIA
                     // The outer loop is the column (0..9) and the inner loop the row (0..4),
                     // matching GetPartSlot(row, column). IsCovered is cleared only on slots
                     // visited before an early return.
-                    for (var i = 0; i < 10; i++)
+                    for (var i = 0; i < RoverDataModel.COLUMNS; i++)
                     {
-                        for (var j = 0; j < 5; j++)
+                        for (var j = 0; j < RoverDataModel.ROWS; j++)
                         {
                             PartSlot partSlot = model.GetPartSlot(j, i);
                             partSlot.IsCovered = false;
