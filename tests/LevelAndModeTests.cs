@@ -85,7 +85,7 @@ internal static class LevelAndModeParts
 }
 
 /// <summary>
-/// Job 1: LevelManager loads the mode's level; LevelInitial sets it up.
+/// LevelManager loads the mode's level; LevelInitial sets it up.
 /// </summary>
 public class LevelLoadingTests
 {
@@ -193,7 +193,7 @@ public class LevelLoadingTests
 }
 
 /// <summary>
-/// Job 2: the dev mode.
+/// The dev mode.
 /// </summary>
 public class DevModeTests
 {
@@ -225,7 +225,7 @@ public class DevModeTests
 }
 
 /// <summary>
-/// Job 3: the daily challenge mode.
+/// The daily challenge mode.
 /// </summary>
 public class DailyChallengeTests
 {
@@ -355,7 +355,7 @@ public class GameScenePanelTests
 }
 
 /// <summary>
-/// Job 17: the game mode object groups.
+/// The game mode object groups.
 /// </summary>
 public class ObjectGroupTests
 {
